@@ -1,0 +1,16 @@
+namespace FMPlayerDb;
+
+/// <param name="MinutesFloor">
+/// Shrinkage prior in minutes for small-sample seasons.
+/// </param>
+/// <param name="MinPeers">
+/// Seasons per peer group below which no percentile is stored.
+/// </param>
+public sealed record SeasonPercentileOptions(
+    int MinutesFloor = 900,
+    int MinPeers = 10,
+    double LeagueStrengthWeight = 0.47)
+{
+    /// <summary>The default options.</summary>
+    public static SeasonPercentileOptions Default { get; } = new();
+}
