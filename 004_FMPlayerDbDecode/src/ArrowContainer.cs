@@ -85,7 +85,7 @@ public static class ArrowContainer
 
             // A capacity is only ever raised, and only while it fits in one array, so the cast
             // below cannot overflow.
-            if (destination.Capacity < bytes && bytes <= Array.MaxLength)
+            if (destination.Capacity < bytes && bytes <= System.Array.MaxLength)
             {
                 destination.Capacity = (int)bytes;
             }

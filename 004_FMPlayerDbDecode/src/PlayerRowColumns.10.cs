@@ -4,7 +4,7 @@ namespace FMPlayerDb.Decode;
 
 // Shared projection/row-tuple definition used by both the seed (read) and
 // write-back (update) steps, so adding a column only changes this one place.
-internal static class PlayerRowColumns
+internal static partial class PlayerRowColumns
 {
     /// <summary>
     /// Column names in the fixed order that both the seed (read) step and the write-back (update)

@@ -1,4 +1,3 @@
-using FMPlugin.Contracts;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
 using PlayerRowContract = IxreVia.Contracts.PlayerRow;
@@ -8,7 +7,7 @@ namespace FMPlayerDb.Decode;
 /// <summary>
 /// Column writers that copy one player field per column from a batch of player rows.
 /// </summary>
-internal static class PlayerRowColumns
+internal static partial class PlayerRowColumns
 {
     /// <summary>
     /// Every writer below keeps one rule: rows[0] through rows[count - 1] go, in order, into column

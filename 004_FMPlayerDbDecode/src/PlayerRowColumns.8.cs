@@ -1,8 +1,6 @@
 using System.Runtime.CompilerServices;
 using Apache.Arrow;
 using IxreVia.Contracts;
-using IxreVia.DataModel;
-using FMPlugin.Contracts.Maintenance;
 
 namespace FMPlayerDb.Decode;
 

@@ -1,6 +1,4 @@
 using IxreVia.Contracts;
-using GameFiles.Players.DbEntries;
-using GameFiles.Shared;
 using System.Collections.Concurrent;
 using System.IO.Compression;
 using System.Runtime.CompilerServices;
