@@ -167,7 +167,7 @@ public static class CareerLayerDuckWriter
 
         switch (column.Kind)
         {
-            case CareerColumnKind.Integer:
+            case CareerColumnKind.Int:
             {
                 long value = column.GetInt(row)!.Value;
                 switch (target)

@@ -189,7 +189,7 @@ public static class DuckArrowLayer
         // A count above int.MaxValue throws OverflowException rather than wrapping.
         var rows = checked((int)DuckBuild.Count(connection, $"SELECT COUNT(*) FROM {quoted};"));
         var columns = SqlDdl.Columns(createSql)
-            .Select(c => (c.Name, CareerColumn.KindOfDeclaredType(c.Type))).ToList();
+            .Select(c => (c.Name, CareerColumn.KindOfDeclaredType(c.DeclaredType))).ToList();
         var loaded = new CareerTable(table, createSql, columns, rows);
         // With no columns, only the row count is carried over.
         if (loaded.Columns.Count == 0) return loaded;

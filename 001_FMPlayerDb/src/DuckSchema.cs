@@ -18,13 +18,13 @@ public static class DuckSchema
     {
         // players takes PlayersSql instead of TableSql; the name match ignores case.
         var tables = CareerSchema.TableNames
-            .Select(name => (name, Sql: name.Equals("players", StringComparison.OrdinalIgnoreCase) ? CareerSchema.PlayersSql : CareerSchema.TableSql(name)))
+            .Select(name => (Name: name, Sql: name.Equals("players", StringComparison.OrdinalIgnoreCase) ? CareerSchema.PlayersSql : CareerSchema.TableSql(name)))
             .ToList();
         // Season tables go after the career tables. GroupBy keeps keys in first-appearance order
         // and takes g.First(), so a career table with the same name wins over these.
-        tables.Add(("player_season_stats", PlayerDbSchema.CreateDetailedStatsTable));
+        tables.Add(("player_season_stats", CareerSchema.CreateDetailedStatsTable));
         tables.Add(("player_season_percentile", PlayerDbSchema.SeasonPercentileTableSql));
-        tables.Add(("player_season_attributes", PlayerDbSchema.CreatePlayerAttributeSnapshotTable));
+        tables.Add(("player_season_attributes", CareerSchema.CreatePlayerAttributeSnapshotTable));
         tables.Add(("import_log", """
             CREATE TABLE IF NOT EXISTS import_log (
                 Id           INTEGER PRIMARY KEY AUTOINCREMENT,
