@@ -102,7 +102,7 @@ public static class DuckCareer
             if (file.Equals(full, OperatingSystem.IsWindows() ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal))
             {
                 Opened.Remove(connection);
-                connection.Close();
+                if (connection.State != System.Data.ConnectionState.Closed) connection.Close();
             }
         }
     }
