@@ -1,5 +1,6 @@
 using FMPlayerDb.Decode;
 using IxreVia.Contracts;
+using Microsoft.Data.Sqlite;
 
 namespace FMPlayerDb;
 
@@ -54,5 +55,23 @@ public static class PlayerDbSchema
         var present = columnsOf("players");
         return SqlDdl.Columns(CareerSchema.PlayersSql).Where(c => !present.Contains(c.Name))
             .Select(c => "players." + c.Name).ToList();
+    }
+
+    /// <summary>Creates <c>club_state</c> in a SQLite career file from before it existed.</summary>
+    public static void EnsureClubState(SqliteConnection connection)
+    {
+        using var command = connection.CreateCommand();
+        command.CommandText = CareerSchema.TableSql("club_state");
+        command.ExecuteNonQuery();
+    }
+
+    /// <summary>Adds <c>players.IsNewgen</c> (0 for every row) to a SQLite career file from before it existed.</summary>
+    public static void EnsureNewgenColumn(SqliteConnection connection)
+    {
+        using var command = connection.CreateCommand();
+        command.CommandText = "SELECT COUNT(*) FROM pragma_table_info('players') WHERE name = 'IsNewgen';";
+        if (Convert.ToInt64(command.ExecuteScalar()) > 0) return;
+        command.CommandText = "ALTER TABLE players ADD COLUMN IsNewgen INTEGER NOT NULL DEFAULT 0;";
+        command.ExecuteNonQuery();
     }
 }
