@@ -4,6 +4,7 @@ using Avalonia.Controls;
 using Avalonia.Controls.Shapes;
 using Avalonia.Layout;
 using Avalonia.Media;
+using Path = Avalonia.Controls.Shapes.Path;
 
 namespace IxreVia.FacesTray.Windows;
 
@@ -300,6 +301,32 @@ internal static class Brand
     private static Path Shape(string data, Color fill)
     {
         return new Path { Data = Geometry.Parse(data), Fill = Brush(fill) };
+    }
+
+    /// <summary>
+    /// A titled section: a Surface panel with a soft line, its title in the label ink above the
+    /// content, stacked top to bottom.
+    /// </summary>
+    public static Control Card(string title, params Control[] children)
+    {
+        var panel = new StackPanel { Spacing = 8 };
+        panel.Children.Add(new TextBlock
+        {
+            Text = title,
+            FontSize = 13,
+            FontWeight = FontWeight.SemiBold,
+            Foreground = Brush(Label),
+        });
+        panel.Children.AddRange(children);
+        return new Border
+        {
+            Background = Brush(Surface),
+            BorderBrush = Brush(LineSoft),
+            BorderThickness = new Thickness(1),
+            CornerRadius = new CornerRadius(6),
+            Padding = new Thickness(14, 12),
+            Child = panel,
+        };
     }
 
     /// <summary>Prose, selectable.</summary>
