@@ -1,0 +1,24 @@
+// Stand-in for the game: lays out the user-data folder it would leave, with a save in games/.
+//   GameStandIn [description.json] [--folder <user-data folder>]
+// Without --folder it writes where the tools look: FmToolsFolders.FmUserDataFolder, the active
+// edition's folder on this OS or IXREVIA_GAME_FOLDER. Without a description it writes a sample career.
+using System.Text.Json;
+using FMPlugin.Contracts;
+using GameStandIn;
+
+string folder = FmToolsFolders.FmUserDataFolder;
+var game = GameDescription.Sample;
+for (int i = 0; i < args.Length; i++)
+{
+    if (args[i] == "--folder" && i + 1 < args.Length)
+    {
+        folder = args[++i];
+    }
+    else
+    {
+        game = JsonSerializer.Deserialize<GameDescription>(File.ReadAllText(args[i]), JsonSerializerOptions.Web)
+            ?? throw new InvalidDataException(args[i] + " holds no description.");
+    }
+}
+
+Console.WriteLine(SaveWriter.Write(folder, game));
