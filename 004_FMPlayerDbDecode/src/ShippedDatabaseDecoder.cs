@@ -804,7 +804,7 @@ public sealed partial class ShippedDatabaseDecoder(Action<ImportProgress>? progr
     private static CareerTable LeagueSeasonTable(IReadOnlyList<PlayerLeagueSeason> rows, HashSet<uint> players)
     {
         var sql = CareerSchema.TableSql("player_league_seasons");
-        var shape = SqlDdl.Columns(sql).Select(c => (c.Name, CareerColumn.KindOfDeclaredType(c.Type))).ToArray();
+        var shape = SqlDdl.Columns(sql).Select(c => (c.Name, CareerColumn.KindOfDeclaredType(c.DeclaredType))).ToArray();
         // Rows with no appearances are dropped before the season choice, so they never count
         // towards a season's size.
         var played = rows.Where(r => r.Appearances > 0).ToList();
@@ -885,7 +885,7 @@ public sealed partial class ShippedDatabaseDecoder(Action<ImportProgress>? progr
         {
             throw new InvalidOperationException($"{name} declares {declared.Count} columns and its rows carry {rows.Width}.");
         }
-        var table = new CareerTable(name, sql, [.. declared.Select(c => (c.Name, CareerColumn.KindOfDeclaredType(c.Type)))], 0);
+        var table = new CareerTable(name, sql, [.. declared.Select(c => (c.Name, CareerColumn.KindOfDeclaredType(c.DeclaredType)))], 0);
         foreach (var record in rows.Rows)
         {
             var r = table.AddRow();
