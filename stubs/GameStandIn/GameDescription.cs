@@ -1,19 +1,44 @@
-// Stand-in for the game: the short description of a career it writes saves of.
+// Stand-in for the game: the short description of a career it writes saves of, and of the database version it ships.
 namespace GameStandIn;
 
-/// <summary>A career as the game would save it: a date, its clubs and players, and one human manager.</summary>
+/// <summary>
+/// A career as the game would save it: a date, its clubs and players, and one human manager; and the database version
+/// its install ships (<see cref="DatabaseWriter"/>) with those clubs and players and its nations, competitions, a
+/// foreign-player rule and currencies.
+/// </summary>
 public sealed record GameDescription(
     string SaveName, uint CareerId, DateOnly Date, string Manager, uint ManagerClubId,
-    IReadOnlyList<StandInClub> Clubs, IReadOnlyList<StandInPlayer> Players)
+    IReadOnlyList<StandInClub> Clubs, IReadOnlyList<StandInPlayer> Players,
+    string DatabaseVersion = "2600",
+    IReadOnlyList<StandInNation>? Nations = null,
+    IReadOnlyList<StandInCompetition>? Competitions = null,
+    IReadOnlyList<StandInForeignRule>? Rules = null,
+    IReadOnlyList<StandInCurrency>? Currencies = null)
 {
     public static GameDescription Sample { get; } = new(
         "Career", 4242, new DateOnly(2025, 8, 1), "Ann Lee", 99,
-        [new(99, "Harbour Town"), new(100, "River City")],
-        [new(1001, "Tom", "Reed", 99, new DateOnly(2005, 3, 14), 120, 160),
-         new(1002, "Sam", "Hale", 100, new DateOnly(1998, 11, 2), 140, 145)]);
+        [new(99, "Harbour Town", 7, 500), new(100, "River City", 7, 500)],
+        [new(1001, "Tom", "Reed", 99, new DateOnly(2005, 3, 14), 120, 160, 7, 2500, "ST", 8),
+         new(1002, "Sam", "Hale", 100, new DateOnly(1998, 11, 2), 140, 145, 8, 4000, "GK")],
+        "2600",
+        [new(7, "Northland", "Northish", "NOR"), new(8, "Southland", "Southish", "SOU")],
+        [new(500, "Northland Premier", 7)],
+        [new(7, "Nefr", 0, 8)],
+        [new(1, "Pound Sterling", "£", 1.0), new(2, "Euro", "€", 1.17)]);
 }
 
-public sealed record StandInClub(uint Id, string Name);
+public sealed record StandInClub(uint Id, string Name, int NationId = 0, uint DivisionId = 0);
 
+/// <summary>A player; Position is the one he is rated 20 at ("GK", "DC", "ST"…); a second nation of 0 is none.</summary>
 public sealed record StandInPlayer(
-    uint Id, string FirstName, string Surname, uint ClubId, DateOnly DateOfBirth, int CurrentAbility, int PotentialAbility);
+    uint Id, string FirstName, string Surname, uint ClubId, DateOnly DateOfBirth, int CurrentAbility, int PotentialAbility,
+    int NationId = 0, int WageGbpPerWeek = 0, string Position = "MC", int SecondNationId = 0);
+
+public sealed record StandInNation(int Id, string Name, string Demonym, string Code);
+
+public sealed record StandInCompetition(uint Id, string Name, int NationId);
+
+/// <summary>An entry of a nation's foreign-player list (List "Nefr" or "Nnfr") covering another nation.</summary>
+public sealed record StandInForeignRule(int OwnerNationId, string List, int Index, int NationId);
+
+public sealed record StandInCurrency(int Id, string Name, string Symbol, double RatePerGbp);

@@ -1,5 +1,6 @@
-// Stand-in for the game: lays out the user-data folder it would leave, with a save in games/.
-//   GameStandIn [description.json] [--folder <user-data folder>]
+// Stand-in for the game: lays out the user-data folder it would leave, with a save in games/, and with --install
+// the install folder with the description's database version (DatabaseWriter).
+//   GameStandIn [description.json] [--folder <user-data folder>] [--install <install folder>]
 // Without --folder it writes where the tools look: FmToolsFolders.FmUserDataFolder, the active
 // edition's folder on this OS or IXREVIA_GAME_FOLDER. Without a description it writes a sample career.
 using System.Text.Json;
@@ -7,12 +8,17 @@ using FMPlugin.Contracts;
 using GameStandIn;
 
 string folder = FmToolsFolders.FmUserDataFolder;
+string? install = null;
 var game = GameDescription.Sample;
 for (int i = 0; i < args.Length; i++)
 {
     if (args[i] == "--folder" && i + 1 < args.Length)
     {
         folder = args[++i];
+    }
+    else if (args[i] == "--install" && i + 1 < args.Length)
+    {
+        install = args[++i];
     }
     else
     {
@@ -22,3 +28,7 @@ for (int i = 0; i < args.Length; i++)
 }
 
 Console.WriteLine(SaveWriter.Write(folder, game));
+if (install is not null)
+{
+    Console.WriteLine(DatabaseWriter.Write(install, game).Folder);
+}
