@@ -28,7 +28,7 @@ public sealed class ShippedDatabaseTests : IDisposable
         int tom = Enumerable.Range(0, players.Rows).Single(r => players.Column("UniqueId").GetInt(r) == 1001);
         string?[] text = [.. new[] { "Name", "DateOfBirth", "NationName", "ClubName", "PositionSummary", "ContractExpiryDate", "Traits" }
             .Select(c => players.Column(c).GetText(tom))];
-        Assert.Equal(["Tom Reed", "2005-03-14", "Northland", "Harbour Town", "ST", "2027-06-30", "Plays short passes"], text);
+        Assert.Equal(["Tom Reed", "2005-03-14", "Northland", "Harbour Town", "ST", "2027-06-30", "Trait 9"], text);
         long?[] numbers = [.. new[] { "CurrentAbility", "PotentialAbility", "WageGbpPerWeek", "PosStriker", "Finishing", "HomeReputation", "Ambition", "HeightCm" }
             .Select(c => players.Column(c).GetInt(tom))];
         Assert.Equal([120, 160, 2500, 20, 12, 1000, 10, 180], numbers);

@@ -71,21 +71,15 @@ public static class TraitMask
     public static int PopCount(byte[]? mask) => mask is null ? 0 : mask.Sum(b => BitOperations.PopCount(b));
 }
 
-/// <summary>The names of the trait bits; a bit without a name here is called "Trait n".</summary>
+/// <summary>The names of the trait bits: the format carries no names, so each bit is called "Trait n".</summary>
 public static class TraitNames
 {
-    private static readonly string[] Names =
-    [
-        "Cuts inside", "Shoots from range", "Runs with the ball", "Plays one-twos", "Dives into tackles", "Stays back",
-        "Gets forward", "Tries through balls", "Dwells on the ball", "Plays short passes", "Tries long passes", "Curls the ball",
-        "Arrives late in the box", "Marks tightly", "Hugs the line", "Comes deep for the ball",
-    ];
-
+    /// <summary>The set bits of the mask, lowest first, each named by its bit number ("Trait 3").</summary>
     public static IEnumerable<string> Resolve(byte[] mask)
     {
         for (int bit = 0; bit < mask.Length * 8; bit++)
         {
-            if ((mask[bit / 8] & (1 << (bit % 8))) != 0) yield return bit < Names.Length ? Names[bit] : $"Trait {bit}";
+            if ((mask[bit / 8] & (1 << (bit % 8))) != 0) yield return $"Trait {bit}";
         }
     }
 }
