@@ -86,7 +86,7 @@ public sealed class SteamLaunchOptionKeeper
                                            or InvalidOperationException or FormatException)
             {
                 // A file busy for a moment is normal; the next pass will try again.
-                await Task.Delay(Poll, cancellationToken).ConfigureAwait(false);
+                await Task.Delay(Poll, cancellationToken).ConfigureAwait(ConfigureAwaitOptions.SuppressThrowing);
             }
         }
     }
