@@ -1,6 +1,6 @@
-// Stand-in: the IxreVia servers the tray program talks to (the account site now; the faces server
-// joins it later), served by Kestrel on 127.0.0.1. Not the real service: it exists so the tray's
-// own sign-in code can run on a machine with no network. Point IXREVIA_API at its address.
+// Stand-in: the IxreVia servers the tray program talks to (the account site and the faces server),
+// served by Kestrel on 127.0.0.1. Not the real service: it exists so the tray's own sign-in and
+// faces code can run on a machine with no network. Point IXREVIA_API and TALNERO at its address.
 namespace Backroom;
 
 /// <summary>
@@ -36,6 +36,7 @@ public sealed class BackroomHost : IAsyncDisposable
         var app = builder.Build();
         var accounts = new AccountSite();
         accounts.Map(app);
+        new FacesSite().Map(app);
         await app.StartAsync();
         return new BackroomHost(app, accounts);
     }
@@ -49,7 +50,7 @@ public sealed class BackroomHost : IAsyncDisposable
     public static async Task Main(string[] args)
     {
         await using var host = await StartAsync(args);
-        Console.WriteLine($"Account site stand-in on {host.Url}. Set IXREVIA_API={host.Url} for the tray. Ctrl+C stops it.");
+        Console.WriteLine($"Account site and faces server stand-in on {host.Url}. Set IXREVIA_API={host.Url} and TALNERO={host.Url} for the tray. Ctrl+C stops it.");
         await host._app.WaitForShutdownAsync();
     }
 }
