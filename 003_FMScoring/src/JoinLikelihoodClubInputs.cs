@@ -52,14 +52,14 @@ public static class JoinLikelihoodContractInputs
         // Both fields are always written, so a null date clears an earlier value. The figure is
         // not floored, unlike the mapper's YearsBetween. For example, 730 days gives about 1.999
         // years and minus 100 days gives about -0.27.
-        seeded.ContractYearsRemaining = expiry is { } ex
+        seeded = seeded with { ContractYearsRemaining = expiry is { } ex
             ? (ex.DayNumber - asOf.DayNumber) / DaysPerYear
-            : null;
+            : null };
         // A negative figure means the join date is still ahead, and Calculate then rules him out
         // as JoiningAnotherClub.
-        seeded.MonthsSinceJoinedClub = joinedClub is { } at
+        seeded = seeded with { MonthsSinceJoinedClub = joinedClub is { } at
             ? SignedMonthsBetween(at, asOf)
-            : null;
+            : null };
         return seeded;
     }
 
