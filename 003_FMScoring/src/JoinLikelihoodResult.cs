@@ -5,7 +5,7 @@ public enum JoinBasis
 {
     /// <summary>Not enough evidence for any verdict.</summary>
     None,
-    /// <summary>FM's own stored interest.</summary>
+    /// <summary>The game's own stored interest.</summary>
     FmStored,
     /// <summary>A hard gate ruled the player out.</summary>
     Gate,
@@ -36,7 +36,7 @@ public sealed record JoinLikelihoodProgress(string Stage, long Done, long Total)
 /// <summary>
 /// What a join-likelihood pass did: players scored (FmStored or Estimate), gated and left unknown, the
 /// managed club and game date it judged against, why it was skipped if it was, how long it took, and how
-/// many of the scored came from FM's own stored interest.
+/// many of the scored came from the game's own stored interest.
 /// </summary>
 public sealed record JoinLikelihoodResult(
     string DatabasePath, long Scored, long Gated, long Unknown, string? Club, DateOnly? AsOf, string? Skipped,

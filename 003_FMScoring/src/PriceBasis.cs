@@ -5,7 +5,7 @@ public enum PriceBasis
 {
     /// <summary>No price.</summary>
     None,
-    /// <summary>FM's own value, stored in the save.</summary>
+    /// <summary>The game's own value, stored in the save.</summary>
     SaveValue,
     /// <summary>Our estimate from its factors.</summary>
     Estimate,
