@@ -14,9 +14,11 @@ public static class PlayerDbSchema
     /// <summary>
     /// The percentile store's columns after its key (PlayerUniqueId, HolderId, Season): the
     /// position family and division a line was ranked in, then the three percentiles of each
-    /// ranked measure, which are added here with the season fields.
+    /// ranked measure: among its family, among its family and division, and the weighted blend.
     /// </summary>
-    public static IReadOnlyList<string> SeasonPercentileColumns { get; } = ["PositionFamily", "DivisionId"];
+    public static IReadOnlyList<string> SeasonPercentileColumns { get; } =
+        ["PositionFamily", "DivisionId",
+         .. SeasonStatFields.RankedFields.SelectMany(f => new[] { f.Name + "Pctl", f.Name + "LeaguePctl", f.Name + "WeightedPctl" })];
 
     /// <summary>One row per player, holder and season; every percentile is REAL.</summary>
     public static string SeasonPercentileTableSql =>

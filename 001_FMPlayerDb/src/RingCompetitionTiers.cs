@@ -98,8 +98,8 @@ public static class RingCompetitionTiers
             return;
         }
 
-        Run(connection, transaction, DuckDdl.CreateTable(SeasonsTableSql, fallback: true));
-        Run(connection, transaction, DuckDdl.CreateTable(PlayersTableSql, fallback: true));
+        Run(connection, transaction, DuckDdl.CreateTable(SeasonsTableSql, ifNotExists: true));
+        Run(connection, transaction, DuckDdl.CreateTable(PlayersTableSql, ifNotExists: true));
 
         var rows = ProfileRows(connection, catalog, SeasonList(seasons));
         Run(connection, transaction, $"""
@@ -190,7 +190,7 @@ public static class RingCompetitionTiers
         }
 
         using var transaction = connection.BeginTransaction();
-        DuckBuild.Execute(connection, DuckDdl.CreateTable(CreateTableSql, fallback: true));
+        DuckBuild.Execute(connection, DuckDdl.CreateTable(CreateTableSql, ifNotExists: true));
 
         var live = ProfileRows(connection, "main");
 

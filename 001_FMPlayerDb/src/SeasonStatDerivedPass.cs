@@ -1012,32 +1012,13 @@ public sealed class SeasonStatDerivedPass
         }
 
         /// <summary>
-        /// Sorts one run of the key buffer ascending with its line indices, then moves any NaN
-        /// keys to the front.
+        /// Sorts one run of the key buffer ascending with its line indices. Array.Sort already puts
+        /// NaN keys first, below every number, so a NaN (DuckDB's 0.0/0.0) takes the lowest place.
         /// </summary>
         private void SortByValue(int start, int n)
         {
             // The second array moves each line index along with its key.
             Array.Sort(_keys, _order, start, n);
-            int k = 0;
-            while (k < n && double.IsNaN(_keys[start + k]))
-            {
-                k++;
-            }
-
-            if (k == 0 || k == n)
-            {
-                return;
-            }
-
-            Span<double> keys = _keys.AsSpan(start, n);
-            Span<int> order = _order.AsSpan(start, n);
-            keys[..k].Reverse();
-            keys[k..].Reverse();
-            keys.Reverse();
-            order[..k].Reverse();
-            order[k..].Reverse();
-            order.Reverse();
         }
     }
 }
