@@ -1,0 +1,126 @@
+using System.Globalization;
+using DuckDB.NET.Data;
+using FMDatabase;
+using FMDatabase.Save;
+using FMPlayerDb;
+using FMPlayerDb.Decode;
+using FMPlugin.Contracts;
+using FMScoring;
+using IxreVia.Contracts.Import;
+
+namespace FMDbApp.Services;
+
+/// <summary>
+/// Builds a career database from a save: the game's database version decoded (or taken from its
+/// cache), the save applied onto it, the layer written into DuckDB, the scoring, eligibility,
+/// join-likelihood and season passes run, the season history of the slot's earlier file carried
+/// in and the meta written. The build happens beside the slot and replaces it only when whole;
+/// the player-database service lets go of the slot's file for that moment.
+/// </summary>
+public sealed class DatabaseBuildService(PlayerDatabaseService database)
+{
+    /// <summary>Where decoded database versions are cached, one folder a version.</summary>
+    public static string CacheRoot => Path.Combine(FmToolsFolders.RootFolder, "dat-cache");
+
+    public Task BuildIntoAsync(FmDatabaseVersion release, SaveGameFile save, DatabaseSlot slot,
+        IProgress<BuildProgress> progress, CancellationToken cancellationToken) =>
+        Task.Run(() => BuildAsync(release, save, slot, progress, cancellationToken), cancellationToken);
+
+    private async Task BuildAsync(FmDatabaseVersion release, SaveGameFile save, DatabaseSlot slot,
+        IProgress<BuildProgress> progress, CancellationToken cancellationToken)
+    {
+        void Stage(string stage) => progress.Report(new BuildProgress(stage));
+        SaveHeader header = SaveGameLoadService.ReadHeader(save.Path)
+            ?? throw new InvalidDataException($"{save.Name} cannot be read yet.");
+        string building = slot.Path + ".building";
+        string work = slot.Path + ".work";
+        Directory.CreateDirectory(work);
+        try
+        {
+            CareerLayer layer = Decoded(release, work, Stage, cancellationToken);
+
+            Stage("applying the save");
+            string body = Path.Combine(work, "save.body");
+            SaveContainer.Decompress(save.Path, body);
+            SaveSource source = new(save.Name, save.Path, release.ClientDb,
+                $"the client database of version {release.Version}", DateTime.UtcNow);
+            SaveDecodeResult applied = SaveDecoder.Apply(layer, body, release.ClientDb, header, source,
+                null, cancellationToken);
+
+            Stage("writing the database");
+            DuckDbConverter.DeleteDuckFile(building);
+            using (DuckDBConnection connection = DuckCareer.OpenForWrite(building))
+            {
+                DuckSchema.Create(connection);
+                CareerLayerDuckWriter.Write(connection, layer, null, Stage, cancellationToken);
+            }
+
+            await new PlayerScoringPass().RunAsync(building,
+                new Progress<ScoringProgress>(p => Stage(p.Stage.ToLowerInvariant())), cancellationToken);
+            await new EligibilityPass().RunAsync(building,
+                new Progress<EligibilityProgress>(p => Stage(p.Stage.ToLowerInvariant())), cancellationToken);
+            await new JoinLikelihoodPass().RunAsync(building,
+                new Progress<JoinLikelihoodProgress>(p => Stage(p.Stage.ToLowerInvariant())), cancellationToken);
+            Stage("ranking the season's stats");
+            new SeasonStatDerivedPass().Apply(building, cancellationToken: cancellationToken);
+
+            if (slot.CarrySeasons && File.Exists(slot.Path))
+            {
+                Stage("carrying the earlier seasons");
+                SeasonHistory.CarryIntoBuild(slot.Path, building, FmSeason.Label(header.GameDate),
+                    cancellationToken: cancellationToken);
+            }
+
+            Dictionary<string, string> meta = new()
+            {
+                ["GameDatabaseVersion"] = release.Version,
+                ["SaveName"] = save.Name,
+                ["SaveGameDate"] = header.GameDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+                ["SaveCareerId"] = header.CareerId.ToString(CultureInfo.InvariantCulture),
+                ["SavePath"] = save.Path,
+                ["PlayerCount"] = PlayerCount(building).ToString(CultureInfo.InvariantCulture),
+            };
+            if (applied.ManagedClub is { } club)
+                foreach (var (key, value) in ManagedClubResolver.ToMeta(ManagedClub.From(club)))
+                    meta[key] = value;
+            DesktopCareerFiles.WriteMeta(building, meta);
+
+            // The slot's file is let go before the whole build takes its place.
+            Stage("opening the database");
+            if (string.Equals(database.DatabasePath, slot.Path, StringComparison.OrdinalIgnoreCase))
+                database.Close();
+            DuckCareer.Release(slot.Path);
+            DuckCareer.Release(building);
+            File.Move(building, slot.Path, overwrite: true);
+        }
+        finally
+        {
+            DuckDbConverter.DeleteDuckFile(building);
+            Directory.Delete(work, recursive: true);
+        }
+    }
+
+    /// <summary>The version's decoded layer: from the cache while it is current, else decoded and cached.</summary>
+    private static CareerLayer Decoded(FmDatabaseVersion release, string work, Action<string> stage,
+        CancellationToken cancellationToken)
+    {
+        string cache = DatCache.FolderFor(CacheRoot, release.Version);
+        if (DatCache.IsCurrent(release, cache))
+        {
+            stage($"reading the decoded database {release.Version}");
+            return ArrowContainer.Read(Path.Combine(cache, DatCache.ContainerName));
+        }
+
+        stage($"decoding the database {release.Version}");
+        ShippedDecode decoded = new ShippedDatabaseDecoder(p => stage(p.Stage))
+            .Decode(release, Path.Combine(work, "decompressed"), cancellationToken);
+        DatCache.Write(decoded, release, cache);
+        return decoded.Layer;
+    }
+
+    private static long PlayerCount(string path)
+    {
+        using DuckDBConnection connection = DuckCareer.Open(path);
+        return DuckBuild.Count(connection, "SELECT COUNT(*) FROM players;");
+    }
+}
