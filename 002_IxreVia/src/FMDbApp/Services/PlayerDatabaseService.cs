@@ -158,7 +158,7 @@ public sealed class PlayerDatabaseService : IDisposable
 
             SaveName = saveName ?? "";
             // An unparsable date leaves this null, and the labels then show the save name alone.
-            SaveGameDate = DateOnly.TryParse(saveDate, out DateOnly d) ? d : (DateOnly?)null;
+            SaveGameDate = DateOnly.TryParseExact(saveDate, "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateOnly d) ? d : (DateOnly?)null;
             // A missing count gives 0, while the status line below prints the raw meta text.
             PlayerCount = int.TryParse(countText, out int n) ? n : 0;
             SaveCareerId = ResolveCareerId(savedCareerId, savedSavePath, SaveName);
