@@ -24,9 +24,10 @@ public sealed class PlayerQuery : IDisposable
     private readonly string _path;
     private readonly IReadOnlyCollection<string>? _columns;
     private readonly string _projection;
+    private readonly bool _ownsConnection;
 
     /// <param name="path">The career file.</param>
-    /// <param name="connection">An open connection on the file to read through (a fork's); null opens one.</param>
+    /// <param name="connection">An open connection on the file to read through, which stays the caller's; null opens one the query closes.</param>
     /// <param name="columns">The players columns a page reads when its caller names none; null reads them all.</param>
     /// <param name="mustExist">Whether the file must exist already; false creates an empty one.</param>
     /// <param name="projectionTable">The table of projected attributes; null for <c>player_projection</c>.</param>
@@ -35,8 +36,7 @@ public sealed class PlayerQuery : IDisposable
         _path = path;
         _columns = columns;
         _projection = projectionTable ?? "player_projection";
-        if (connection is not null)
-            DuckCareer.Configure(connection);
+        _ownsConnection = connection is null;
         Connection = connection ?? DuckCareer.Open(path, create: !mustExist);
         SupportsProjectedAttributes = DuckBuild.TableExists(Connection, _projection);
     }
@@ -255,10 +255,14 @@ public sealed class PlayerQuery : IDisposable
                 reader => (Id: DuckValues.Int64(reader.GetValue(0)), Ordinal: Int(reader, 1)))
             .ToDictionary(pair => pair.Id, pair => pair.Ordinal);
 
-    /// <summary>A query on a new connection to the same database, for a read on another thread.</summary>
-    public PlayerQuery Fork() => new(_path, Connection.Duplicate(), _columns, true, _projection);
+    /// <summary>A query on a new connection to the same file, for a read on another thread.</summary>
+    public PlayerQuery Fork() => new(_path, null, _columns, true, _projection);
 
-    public void Dispose() => Connection.Dispose();
+    public void Dispose()
+    {
+        if (_ownsConnection)
+            Connection.Dispose();
+    }
 
     /// <summary>A snapshot row of the holder the players row has now, or of any holder when the uid has no players row.</summary>
     private const string CurrentHolder =
