@@ -1,3 +1,5 @@
+using System.Globalization;
+using FMDbApp.Services;
 using FMPlayerDb;
 using FMPlayerDb.Decode;
 using IxreVia.Contracts;
@@ -7,9 +9,24 @@ namespace Program.Tests;
 public sealed class PlayerQueryTests : IDisposable
 {
     private readonly string _folder = Directory.CreateTempSubdirectory("player-query-").FullName;
+    private readonly PlayerDatabaseService _service = new();
+
+    // Opening records the file as last opened in the user's own folder; the record is put back.
+    private readonly string _lastOpened = Path.Combine(DatabaseCatalog.Root, "last-opened.txt");
+    private readonly string? _recorded;
+
+    public PlayerQueryTests() =>
+        _recorded = File.Exists(_lastOpened) ? File.ReadAllText(_lastOpened) : null;
 
     public void Dispose()
     {
+        _service.Dispose();
+        if (_recorded is not null)
+            File.WriteAllText(_lastOpened, _recorded);
+        else if (File.Exists(_lastOpened))
+            File.Delete(_lastOpened);
+        if (_recorded is null && Directory.Exists(DatabaseCatalog.Root) && !Directory.EnumerateFileSystemEntries(DatabaseCatalog.Root).Any())
+            Directory.Delete(DatabaseCatalog.Root);
         try { Directory.Delete(_folder, recursive: true); }
         catch (IOException) { }
     }
@@ -48,19 +65,41 @@ public sealed class PlayerQueryTests : IDisposable
     }
 
     [Fact]
-    public void ReadsAFilteredSortedPageOfPlayers()
+    public void OpensACareerAndReadsAFilteredSortedPage()
     {
-        using var query = new PlayerQuery(Career(), null, null, true, null);
-        Assert.Empty(query.MissingColumns());
-        Assert.True(query.HasComputedColumns());
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+        try { Assert.True(_service.Open(Career()), _service.StatusLine); }
+        finally { CultureInfo.CurrentCulture = culture; }
+        Assert.Equal((new DateOnly(2025, 7, 1), 7u), (_service.SaveGameDate, _service.SaveCareerId));
 
-        var page = query.Query(new PlayerFilter { Name = "ALPHA" }, [new SortSpec("CurrentAbility", Descending: true)], 0, 1, ["Name", "CurrentAbility"]);
+        var page = _service.Query(new PlayerFilter { Name = "ALPHA" }, [new SortSpec("CurrentAbility", Descending: true)], 0, 1, ["Name", "CurrentAbility"]);
 
         Assert.Equal(2, page.Total);
         var row = Assert.Single(page.Rows);
         Assert.Equal((2L, "Bob Alpha", 150), (row.UniqueId, row.Name, row.CurrentAbility));
-        using var fork = query.Fork();
+        using var fork = _service.Read(query => query.Fork());
         Assert.Equal([3L], fork.Query(new PlayerFilter { UniqueIds = [3] }, [], 0, 10, null).Rows.Select(r => r.UniqueId));
+    }
+
+    [Fact]
+    public void OpensTheLastOpenedCareerWhenNoneIsNamed()
+    {
+        var path = Career();
+        DatabaseCatalog.RecordLastOpened(path);
+
+        Assert.True(_service.Open());
+        Assert.Equal(path, _service.DatabasePath);
+    }
+
+    [Fact]
+    public void RefusesACareerMissingAColumnOrNeverScored()
+    {
+        Assert.False(_service.Open(Career(drop: "Dribbling")));
+        Assert.Contains("missing 1 column(s), including players.Dribbling", _service.StatusLine);
+        Assert.False(_service.Open(Career(scored: false)));
+        Assert.Contains("never scored", _service.StatusLine);
+        Assert.False(_service.IsAvailable);
     }
 
     [Fact]
@@ -75,13 +114,13 @@ public sealed class PlayerQueryTests : IDisposable
     [Fact]
     public void ReadsSquadsNewgensAndLaterHolders()
     {
-        using var query = new PlayerQuery(Career(), null, null, true, null);
+        Assert.True(_service.Open(Career()));
 
-        Assert.Equal([1L, 3L], query.ReadSquadPlayers().Select(s => s.Player.UniqueId));
-        Assert.Equal([(12L, 3L)], query.ReadNewRegens(11).Select(s => (s.HolderId, s.Player.UniqueId)));
-        Assert.Empty(query.ReadNewRegens(12));
-        Assert.Equal(new Dictionary<long, int> { [3] = 1 }, query.ReadLaterHolders());
-        Assert.True(query.ReadSquadPlayers().Single(s => s.Player.UniqueId == 3).Player.IsNewgen);
+        Assert.Equal([1L, 3L], _service.ReadSquadPlayers().Select(s => s.Player.UniqueId));
+        Assert.True(_service.ReadSquadPlayers().Single(s => s.Player.UniqueId == 3).Player.IsNewgen);
+        Assert.Equal([(12L, 3L)], _service.ReadNewRegens(11).Select(s => (s.HolderId, s.Player.UniqueId)));
+        Assert.Empty(_service.ReadNewRegens(12));
+        Assert.Equal(new Dictionary<long, int> { [3] = 1 }, _service.Read(query => query.ReadLaterHolders()));
     }
 
     [Fact]
@@ -103,14 +142,5 @@ public sealed class PlayerQueryTests : IDisposable
         Assert.Equal((90, "Cid Beta"), (query.FindSeasonAttributes(3, "2024/25")!.CurrentAbility, query.FindSeasonAttributes(3, "2024/25")!.Name));
         Assert.Null(query.FindSeasonAttributes(3, "2025/26"));
         Assert.Equal([90], query.ListSeasonSnapshots(3).Select(s => s.CurrentAbility));
-    }
-
-    [Fact]
-    public void SchemaCheckNamesAMissingColumnAndScoringIsRequired()
-    {
-        using (var query = new PlayerQuery(Career(drop: "Dribbling"), null, null, true, null))
-            Assert.Equal(["players.Dribbling"], query.MissingColumns());
-        using (var query = new PlayerQuery(Career(scored: false), null, null, true, null))
-            Assert.False(query.HasComputedColumns());
     }
 }
