@@ -37,14 +37,18 @@ public sealed class DatabaseBuildService(PlayerDatabaseService database)
         Directory.CreateDirectory(work);
         try
         {
-            CareerLayer layer = Decoded(release, work, Stage, cancellationToken);
+            string cache = DatCache.FolderFor(CacheRoot, release.Version);
+            CareerLayer layer = Decoded(release, cache, Stage, cancellationToken);
 
             Stage("applying the save");
             string body = Path.Combine(work, "save.body");
             SaveContainer.Decompress(save.Path, body);
-            SaveSource source = new(save.Name, save.Path, release.ClientDb,
+            // The decoder keeps the version's client database decompressed beside its cache, under this name.
+            string clientDb = Path.Combine(cache, "client_db_" + release.Version + ".bin");
+            ZstdContainer.EnsureDecompressed(release.ClientDb, clientDb);
+            SaveSource source = new(save.Name, save.Path, clientDb,
                 $"the client database of version {release.Version}", DateTime.UtcNow);
-            SaveDecodeResult applied = SaveDecoder.Apply(layer, body, release.ClientDb, header, source,
+            SaveDecodeResult applied = SaveDecoder.Apply(layer, body, clientDb, header, source,
                 null, cancellationToken);
 
             Stage("writing the database");
@@ -101,10 +105,9 @@ public sealed class DatabaseBuildService(PlayerDatabaseService database)
     }
 
     /// <summary>The version's decoded layer: from the cache while it is current, else decoded and cached.</summary>
-    private static CareerLayer Decoded(FmDatabaseVersion release, string work, Action<string> stage,
+    private static CareerLayer Decoded(FmDatabaseVersion release, string cache, Action<string> stage,
         CancellationToken cancellationToken)
     {
-        string cache = DatCache.FolderFor(CacheRoot, release.Version);
         if (DatCache.IsCurrent(release, cache))
         {
             stage($"reading the decoded database {release.Version}");
@@ -113,7 +116,7 @@ public sealed class DatabaseBuildService(PlayerDatabaseService database)
 
         stage($"decoding the database {release.Version}");
         ShippedDecode decoded = new ShippedDatabaseDecoder(p => stage(p.Stage))
-            .Decode(release, Path.Combine(work, "decompressed"), cancellationToken);
+            .Decode(release, cache, cancellationToken);
         DatCache.Write(decoded, release, cache);
         return decoded.Layer;
     }
