@@ -21,4 +21,7 @@ public static class DetailedStatColumns
     /// distance covered, so a line with playing time and no distance was not gathered.
     /// </summary>
     public static bool HasDetailedData(DetailedStatLine line) => line.DistanceKilometresX10 is > 0;
+
+    /// <summary>The games a player was listed for and those he played at centre midfield, where the save kept them.</summary>
+    public static (int? Listed, int? AtMc) PositionList(DetailedStatsPlayer player) => player.Positions;
 }

@@ -239,7 +239,7 @@ public static class SaveStaffReader
             // The bytes at +32 and +34 past the profile are passed along with it.
             long store = p + 72;
             result.Add(new SaveStaffMember(
-                id, p, save.U16(p), save.U16(p + 2), save.U16(p + 4), save.U16(p + 6), save.I16(p + 8), save.Slice(p + 10, 10).ToArray(), save.Slice(p + 20, 52).ToArray(), save[store + 34], save[store + 32],
+                id, mark, save.U16(p), save.U16(p + 2), save.U16(p + 4), save.U16(p + 6), save.I16(p + 8), save.Slice(p + 10, 10).ToArray(), save.Slice(p + 20, 52).ToArray(), save[store + 34], save[store + 32],
                 live?.Name, live?.DateOfBirth, live?.NationCode ?? 0, live?.Personality, contract?.Job, contract?.Title, contract?.Team ?? 0, clubId,
                 contract?.Wage, contract?.Start, contract?.Expiry));
         }
@@ -272,7 +272,7 @@ public static class SaveStaffReader
         // This builds a new list with the human last and leaves the input unchanged. No contract
         // is read, so team code, wage and dates stay empty.
         return [.. staff, new SaveStaffMember(
-            HumanStaffId, row, save.U16(row), save.U16(row + 2), save.U16(row + 4), save.U16(row + 6), save.I16(row + 8), save.Slice(row + 10, 10).ToArray(), save.Slice(row + 20, 52).ToArray(), save[store + 34], save[store + 32],
+            HumanStaffId, 0, save.U16(row), save.U16(row + 2), save.U16(row + 4), save.U16(row + 6), save.I16(row + 8), save.Slice(row + 10, 10).ToArray(), save.Slice(row + 20, 52).ToArray(), save[store + 34], save[store + 32],
             name, FmDate.Decode(save.U32(page), 1900, 2100), LiveBioReader.NationCodeAt(save, page, layout), save.Slice(p, 8).ToArray(), hasClub ? ManagerJob : null, null, 0u, hasClub ? human.ClubId : 0u,
             null, null, null)];
     }
