@@ -37,7 +37,7 @@ public static partial class SaveDecoder
             .Where(g => g.Any(r => r.Property is "Pfna" or "Psna" or "Pcna"))
             .ToDictionary(g => g.Key, g => (JournalName(g, "Pfna", names.FirstName), JournalName(g, "Psna", names.Surname),
                 JournalName(g, "Pcna", id => names.CommonName(new NameBlock(0, 0, 0, 0, id, null))))));
-        var definitions = SqlDdl.Definitions(CareerSchema.TableSql("players")).ToDictionary(d => d.Name, StringComparer.OrdinalIgnoreCase);
+        var definitions = SqlDdl.Definitions(CareerSchema.PlayersSql).ToDictionary(d => d.Name, StringComparer.OrdinalIgnoreCase);
         var columns = new PlayerColumns(layer["players"], definitions);
         var attributes = PersonRecord.AttributeOffsets.Select(a => (a.Key, columns.Get(a.Value))).ToArray();
         var rowByUid = new Dictionary<long, int>();

@@ -92,7 +92,7 @@ public sealed record SaveTransferLogEntry(DateOnly Date, uint FromTeam, uint ToT
 public sealed record SaveClubMove(DateOnly Date, bool IsIn, long? Fee, bool IsPermanent, uint? OtherTeam, SaveClubMoveKind Kind, int? Reason);
 
 /// <summary>
-/// Reads the transfer log: section 9, rows of Xdat date, Xfrm/Xto team codes (0 none), Xfee fee in pounds, Xprm 1
+/// Reads the transfer log: section 9, rows of Xdat date, Xfrm/Xtot team codes (0 none), Xfee fee in pounds, Xprm 1
 /// permanent, Xknd <see cref="SaveClubMoveKind"/> and Xrsn exit reason.
 /// </summary>
 public static class SaveTransferLogReader
@@ -100,7 +100,7 @@ public static class SaveTransferLogReader
     /// <exception cref="InvalidDataException">The save holds no transfer log.</exception>
     public static IReadOnlyList<SaveTransferLogEntry> ReadLog(SaveContainer.Image image) => [.. image.Table(9)
         .Where(row => row.Date("Xdat") is not null)
-        .Select(row => new SaveTransferLogEntry(row.Date("Xdat")!.Value, (uint)(row.Int("Xfrm") ?? 0), (uint)(row.Int("Xto") ?? 0),
+        .Select(row => new SaveTransferLogEntry(row.Date("Xdat")!.Value, (uint)(row.Int("Xfrm") ?? 0), (uint)(row.Int("Xtot") ?? 0),
             row.Int("Xfee"), row.Int("Xprm") == 1, (SaveClubMoveKind)(row.Int32("Xknd") ?? 0), row.Int32("Xrsn")))];
 
     /// <summary>The moves into or out of the teams <paramref name="own"/> names; a move between two of them is none.</summary>

@@ -4,7 +4,7 @@ namespace GameStandIn;
 /// <summary>
 /// A career as the game would save it: a date, its clubs and players, and one human manager; and the database version
 /// its install ships (<see cref="DatabaseWriter"/>) with those clubs and players and its nations, competitions, a
-/// foreign-player rule and currencies.
+/// foreign-player rule and currencies; and the newgens created in play, which only the save holds.
 /// </summary>
 public sealed record GameDescription(
     string SaveName, uint CareerId, DateOnly Date, string Manager, uint ManagerClubId,
@@ -13,7 +13,8 @@ public sealed record GameDescription(
     IReadOnlyList<StandInNation>? Nations = null,
     IReadOnlyList<StandInCompetition>? Competitions = null,
     IReadOnlyList<StandInForeignRule>? Rules = null,
-    IReadOnlyList<StandInCurrency>? Currencies = null)
+    IReadOnlyList<StandInCurrency>? Currencies = null,
+    IReadOnlyList<StandInPlayer>? Newgens = null)
 {
     public static GameDescription Sample { get; } = new(
         "Career", 4242, new DateOnly(2025, 8, 1), "Ann Lee", 99,
@@ -24,7 +25,8 @@ public sealed record GameDescription(
         [new(7, "Northland", "Northish", "NOR"), new(8, "Southland", "Southish", "SOU")],
         [new(500, "Northland Premier", 7)],
         [new(7, "Nefr", 0, 8)],
-        [new(1, "Pound Sterling", "£", 1.0), new(2, "Euro", "€", 1.17)]);
+        [new(1, "Pound Sterling", "£", 1.0), new(2, "Euro", "€", 1.17)],
+        [new(2_002_000_010, "Kit", "Moss", 99, new DateOnly(2009, 5, 1), 60, 150, 7, 300, "DC")]);
 }
 
 public sealed record StandInClub(uint Id, string Name, int NationId = 0, uint DivisionId = 0);

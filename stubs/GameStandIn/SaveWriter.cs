@@ -51,14 +51,33 @@ public static class SaveWriter
         return file.ToArray();
     }
 
-    /// <summary>Section 1 the clubs, section 2 the players.</summary>
-    static byte[] Body(GameDescription game) => new SectionWriter()
-        .Section(1, SectionWriter.Table(game.Clubs.Select(club => (IReadOnlyList<(string, object)>)
-            [("Cuid", club.Id), ("Cnam", club.Name)])))
-        .Section(2, SectionWriter.Table(game.Players.Select(player => (IReadOnlyList<(string, object)>)
-            [("Puid", player.Id), ("Pfna", player.FirstName), ("Psna", player.Surname), ("Pdob", Date(player.DateOfBirth)),
-             ("Pclb", player.ClubId), ("Pcab", player.CurrentAbility), ("Ppab", player.PotentialAbility)])))
-        .ToArray();
+    /// <summary>
+    /// Section 1 the clubs (team code = 7000 + id), 2 the players in play (the shipped ones with their reputations and
+    /// club, then the newgens), 5 their contracts, 6 the managed club's squad, 8 the league history and 9 the transfers.
+    /// </summary>
+    static byte[] Body(GameDescription game)
+    {
+        var players = game.Players.Concat(game.Newgens ?? []).ToList();
+        return new SectionWriter()
+            .Section(1, SectionWriter.Table(game.Clubs.Select(club => (IReadOnlyList<(string, object)>)
+                [("Cuid", club.Id), ("Cnam", club.Name), ("Ctcd", 7000 + club.Id)])))
+            .Section(2, SectionWriter.Table(players.Select(player => (IReadOnlyList<(string, object)>)
+                [("Puid", player.Id), ("Pfna", player.FirstName), ("Psna", player.Surname), ("Pdob", Date(player.DateOfBirth)),
+                 ("Pclb", player.ClubId), ("Pcab", player.CurrentAbility), ("Ppab", player.PotentialAbility),
+                 ("Phrp", 6000), ("Pcrp", 5500), ("Pwrp", 4000)])))
+            .Section(5, SectionWriter.Table(players.Select((player, i) => (IReadOnlyList<(string, object)>)
+                [("Arow", i + 1), ("Aimp", 3), ("Awag", player.WageGbpPerWeek), ("Aexp", Date(new DateOnly(game.Date.Year + 3, 6, 30)))])))
+            .Section(6, SectionWriter.Table([[("Stcd", 7000 + game.ManagerClubId), ("Sord", 0), ("Sbkt", "first"), ("Snam", "First Team"),
+                ("Splr", string.Join(',', players.Where(p => p.ClubId == game.ManagerClubId).Select(p => p.Id)))]]))
+            .Section(8, SectionWriter.Table([[("Lfcy", game.Date.Year)], .. (game.Competitions ?? []).Take(1).Select(c => (IReadOnlyList<(string, object)>)
+                [("Llst", 0), ("Lslt", 0), ("Lcmp", 1), ("Lend", game.Date.Year), ("Lpos", 1), ("Ltms", game.Clubs.Count), ("Lply", 38), ("Lpts", 80)])]))
+            .Section(9, SectionWriter.Table(game.Players.Where(p => p.ClubId == game.ManagerClubId).Take(1).Select(p => (IReadOnlyList<(string, object)>)
+                [("Xdat", Date(game.Date.AddDays(-20))), ("Xfrm", 7000 + game.Clubs.First(c => c.Id != game.ManagerClubId).Id), ("Xtot", 7000 + game.ManagerClubId),
+                 ("Xfee", 1_000_000), ("Xprm", 1), ("Xknd", 0)])))
+            .Section(13, SectionWriter.Table((game.Competitions ?? []).Take(1).Select(c => (IReadOnlyList<(string, object)>)
+                [("Dcmp", c.Id), ("Dclb", string.Join(',', game.Clubs.Where(club => club.DivisionId == c.Id).Select(club => club.Id)))])))
+            .ToArray();
+    }
 
     /// <summary>A date as the game stores it: year × 10000 + month × 100 + day.</summary>
     public static uint Date(DateOnly date) => (uint)(date.Year * 10000 + date.Month * 100 + date.Day);

@@ -63,7 +63,7 @@ public sealed class GameFilesTests : IDisposable
         using var save = new DecompressedSave(body);
         var players = new SaveContainer.Image(save).Table(2);
 
-        Assert.Equal(["Reed", "Hale"], players.Select(row => row.Text("Psna")));
+        Assert.Equal(["Reed", "Hale", "Moss"], players.Select(row => row.Text("Psna")));
         Assert.Equal(new DateOnly(2005, 3, 14), FmDate.Decode((uint)players[0].Int("Pdob")!.Value, 1930, 2016));
         Assert.Equal(1u, save.U32(0));
         Assert.Throws<InvalidDataException>(() => new SaveContainer.Image(save).Section(3).Length);
