@@ -44,3 +44,15 @@ public sealed record StandInCompetition(uint Id, string Name, int NationId);
 public sealed record StandInForeignRule(int OwnerNationId, string List, int Index, int NationId);
 
 public sealed record StandInCurrency(int Id, string Name, string Symbol, double RatePerGbp);
+
+/// <summary>How a career goes on between two saves.</summary>
+public static class CareerProgress
+{
+    /// <summary>The same career five days on: its first player five points better, and one more newgen at the human's club.</summary>
+    public static GameDescription Later(this GameDescription game) => game with
+    {
+        Date = game.Date.AddDays(5),
+        Players = [game.Players[0] with { CurrentAbility = game.Players[0].CurrentAbility + 5 }, .. game.Players.Skip(1)],
+        Newgens = [.. game.Newgens ?? [], new(2_002_000_011, "Joe", "Lark", game.ManagerClubId, game.Date.AddYears(-16), 55, 140, 7, 250, "MC")],
+    };
+}

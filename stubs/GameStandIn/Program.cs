@@ -1,6 +1,7 @@
 // Stand-in for the game: lays out the user-data folder it would leave, with a save in games/, and with --install
 // the install folder with the description's database version (DatabaseWriter).
-//   GameStandIn [description.json] [--folder <user-data folder>] [--install <install folder>]
+//   GameStandIn [later] [description.json] [--folder <user-data folder>] [--install <install folder>]
+// "later" writes a later save of the same career: five days on, its first player improved and one more newgen.
 // Without --folder it writes where the tools look: FmToolsFolders.FmUserDataFolder, the active
 // edition's folder on this OS or IXREVIA_GAME_FOLDER. Without a description it writes a sample career.
 using System.Text.Json;
@@ -10,9 +11,14 @@ using GameStandIn;
 string folder = FmToolsFolders.FmUserDataFolder;
 string? install = null;
 var game = GameDescription.Sample;
+bool later = false;
 for (int i = 0; i < args.Length; i++)
 {
-    if (args[i] == "--folder" && i + 1 < args.Length)
+    if (args[i] == "later")
+    {
+        later = true;
+    }
+    else if (args[i] == "--folder" && i + 1 < args.Length)
     {
         folder = args[++i];
     }
@@ -25,6 +31,11 @@ for (int i = 0; i < args.Length; i++)
         game = JsonSerializer.Deserialize<GameDescription>(File.ReadAllText(args[i]), JsonSerializerOptions.Web)
             ?? throw new InvalidDataException(args[i] + " holds no description.");
     }
+}
+
+if (later)
+{
+    game = game.Later();
 }
 
 Console.WriteLine(SaveWriter.Write(folder, game));

@@ -4,6 +4,7 @@ using FMDatabase;
 using FMDatabase.Save;
 using FMPlayerDb;
 using FMPlayerDb.Decode;
+using FMPlayerDb.DuckDb;
 using FMPlugin.Contracts;
 using FMScoring;
 using IxreVia.Contracts.Import;
@@ -55,8 +56,10 @@ public sealed class DatabaseBuildService(PlayerDatabaseService database)
             DuckDbConverter.DeleteDuckFile(building);
             using (DuckDBConnection connection = DuckCareer.OpenForWrite(building))
             {
-                DuckSchema.Create(connection);
                 CareerLayerDuckWriter.Write(connection, layer, null, Stage, cancellationToken);
+                // The tables the layer left empty, and the columns it has no values for.
+                foreach (var (table, _) in DuckSchema.BaseTables)
+                    DuckSchema.EnsureTable(connection, table);
             }
 
             await new PlayerScoringPass().RunAsync(building,

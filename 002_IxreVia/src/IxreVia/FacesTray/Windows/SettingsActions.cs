@@ -9,9 +9,9 @@ namespace IxreVia.FacesTray.Windows;
 internal sealed record SettingsActions(
     Action SignIn,
     Action SignOut,
-    Func<Task<string>> RefreshAccountAsync,
+    Func<Task<string?>> RefreshAccountAsync,
     Func<FmGame, Task> SwitchGameAsync,
-    Func<string, Task> ApplyFmFolderAsync,
-    Func<string, Task> ApplyFmInstallAsync,
+    Func<string?, Task> ApplyFmFolderAsync,
+    Func<string?, Task> ApplyFmInstallAsync,
     Action CheckForUpdates,
     Action RestartToUpdate);

@@ -1,0 +1,91 @@
+using FMDbApp.Services;
+using FMMiniLoader.Installer;
+using FMPlayerDb;
+using FMPlugin.Contracts;
+using GameStandIn;
+using IxreVia.FacesTray.Services;
+
+namespace Program.Tests;
+
+/// <summary>The tray's save watcher on the game stand-in's folders, building through the whole pipeline.</summary>
+public sealed class CareerFilesTests : IDisposable
+{
+    private readonly string _root = Directory.CreateTempSubdirectory("career-files-").FullName;
+    private readonly string? _folder = FmToolsFolders.FmUserDataFolderOverride;
+    private readonly string? _install = FmInstall.GameDirectoryOverride;
+    private readonly string? _lastOpened = DatabaseCatalog.LastOpened();
+    private readonly GameDescription _game = GameDescription.Sample with { CareerId = (uint)Random.Shared.Next(100_000, int.MaxValue) };
+    private readonly PlayerDatabaseService _database = new();
+    private readonly CareerFiles _careers;
+
+    public CareerFilesTests()
+    {
+        FmToolsFolders.FmUserDataFolderOverride = Path.Combine(_root, "user");
+        FmInstall.GameDirectoryOverride = Path.Combine(_root, "install");
+        _careers = new CareerFiles(_database, new DatabaseBuildService(_database), new PlayerDbImportService());
+    }
+
+    public void Dispose()
+    {
+        _careers.Dispose();
+        _database.Dispose();
+        FmToolsFolders.FmUserDataFolderOverride = _folder;
+        FmInstall.GameDirectoryOverride = _install;
+        if (_lastOpened is not null) DatabaseCatalog.RecordLastOpened(_lastOpened);
+        foreach (var file in Directory.EnumerateFiles(IxreVia.FacesTray.Product.CareersFolder, $"*_{_game.CareerId}.duckdb*"))
+            File.Delete(file);
+        Directory.Delete(_root, recursive: true);
+    }
+
+    [Fact]
+    public async Task BuildsTheNewestSaveRebuildsForALaterOneAndOnlyOpensForAnEarlierOne()
+    {
+        DatabaseWriter.Write(Path.Combine(_root, "install"), _game);
+        SaveWriter.Write(Path.Combine(_root, "user"), _game);
+
+        _careers.Start();
+        await ReadyAt(_game.Date);
+        string path = _database.DatabasePath;
+        Assert.EndsWith($"2600_{_game.CareerId}.duckdb", path);
+        Assert.True(_database.Read(query => query.HasComputedColumns()));
+        Assert.Equal(120, _database.Read(query => query.FindById(1001))!.CurrentAbility);
+
+        var later = _game.Later();
+        SaveWriter.Write(Path.Combine(_root, "user"), later);
+        _careers.Restart();
+        await ReadyAt(later.Date);
+        Assert.Equal(125, _database.Read(query => query.FindById(1001))!.CurrentAbility);
+        Assert.NotNull(_database.Read(query => query.FindById(2_002_000_011)));
+        DateTime built = File.GetLastWriteTimeUtc(path);
+
+        // An earlier save of the same career adds nothing: the database is only opened.
+        string earlier = SaveWriter.Write(Path.Combine(_root, "user"), _game with { SaveName = "Earlier" });
+        File.SetLastWriteTimeUtc(earlier, DateTime.UtcNow.AddMinutes(1));
+        _careers.Restart();
+        await Until(() => _careers.Status.StartsWith("Ready: Earlier"));
+        Assert.Equal(built, File.GetLastWriteTimeUtc(path));
+        Assert.Equal(later.Date, _database.SaveGameDate);
+    }
+
+    [Fact]
+    public async Task WithoutTheGameInstalledItSaysTheGameWasNotFound()
+    {
+        SaveWriter.Write(Path.Combine(_root, "user"), _game);
+        _careers.Start();
+        await Until(() => _careers.Status.Contains("was not found"));
+        Assert.False(_careers.IsBuilding);
+    }
+
+    private Task ReadyAt(DateOnly date) =>
+        Until(() => _careers.Status.StartsWith("Ready:") && _database.SaveGameDate == date);
+
+    private async Task Until(Func<bool> done)
+    {
+        var deadline = DateTime.UtcNow.AddMinutes(2);
+        while (!done())
+        {
+            Assert.True(DateTime.UtcNow < deadline && !_careers.Status.StartsWith("Could not"), "Still: " + _careers.Status);
+            await Task.Delay(100);
+        }
+    }
+}
