@@ -28,8 +28,8 @@ public static class DatabaseWriter
 
         Compressed(version.PeopleDb, People(game));
         Compressed(version.ClientDb, new SectionWriter()
-            .Section(1, Table(game.Players.Select((p, i) => Row(("Naid", i + 1), ("Natx", p.FirstName)))))
-            .Section(2, Table(game.Players.Select((p, i) => Row(("Naid", i + 1), ("Natx", p.Surname)))))
+            .Section(1, Table(game.Players.Select(p => p.FirstName).Concat((game.Staff ?? []).Select(s => s.FirstName)).Select((name, i) => Row(("Naid", i + 1), ("Natx", name)))))
+            .Section(2, Table(game.Players.Select(p => p.Surname).Concat((game.Staff ?? []).Select(s => s.Surname)).Select((name, i) => Row(("Naid", i + 1), ("Natx", name)))))
             .Section(4, Table((game.Competitions ?? []).Select((c, i) => Row(("Coid", c.Id), ("Cord", i + 1), ("Ccod", $"C{c.Id}"), ("Crep", 100), ("Ctie", 1), ("Cnat", c.NationId)))))
             .Section(5, Table(game.Clubs.Select(c => Row(("Cuid", c.Id), ("Cnam", c.Name), ("Csna", c.Name), ("Cnat", c.NationId)))))
             .Section(7, Table((game.Currencies ?? []).Select(c => Row(("Cuid", c.Id), ("Cnam", c.Name), ("Cuni", c.Name), ("Csym", c.Symbol), ("Cexr", (long)Math.Round(c.RatePerGbp * 1e6))))))

@@ -4,7 +4,8 @@ namespace GameStandIn;
 /// <summary>
 /// A career as the game would save it: a date, its clubs and players, and one human manager; and the database version
 /// its install ships (<see cref="DatabaseWriter"/>) with those clubs and players and its nations, competitions, a
-/// foreign-player rule and currencies; and the newgens created in play, which only the save holds.
+/// foreign-player rule and currencies; and the newgens created in play and the staff, which only the save holds (with
+/// Staff set, the save also holds the human manager's own record).
 /// </summary>
 public sealed record GameDescription(
     string SaveName, uint CareerId, DateOnly Date, string Manager, uint ManagerClubId,
@@ -14,7 +15,8 @@ public sealed record GameDescription(
     IReadOnlyList<StandInCompetition>? Competitions = null,
     IReadOnlyList<StandInForeignRule>? Rules = null,
     IReadOnlyList<StandInCurrency>? Currencies = null,
-    IReadOnlyList<StandInPlayer>? Newgens = null)
+    IReadOnlyList<StandInPlayer>? Newgens = null,
+    IReadOnlyList<StandInStaff>? Staff = null)
 {
     public static GameDescription Sample { get; } = new(
         "Career", 4242, new DateOnly(2025, 8, 1), "Ann Lee", 99,
@@ -35,6 +37,11 @@ public sealed record StandInClub(uint Id, string Name, int NationId = 0, uint Di
 public sealed record StandInPlayer(
     uint Id, string FirstName, string Surname, uint ClubId, DateOnly DateOfBirth, int CurrentAbility, int PotentialAbility,
     int NationId = 0, int WageGbpPerWeek = 0, string Position = "MC", int SecondNationId = 0);
+
+/// <summary>A staff member; a club of 0 is none (no contract), Job a contract's job code; one may hold the player reports.</summary>
+public sealed record StandInStaff(
+    uint Id, string FirstName, string Surname, DateOnly DateOfBirth, int NationId, uint ClubId = 0, int Job = 0,
+    int WageGbpPerWeek = 0, bool HoldsPlayerReports = false);
 
 public sealed record StandInNation(int Id, string Name, string Demonym, string Code);
 

@@ -53,18 +53,24 @@ public static class SaveWriter
 
     /// <summary>
     /// Section 1 the clubs (team code = 7000 + id), 2 the players in play (the shipped ones with their reputations and
-    /// club, then the newgens), 5 their contracts, 6 the managed club's squad, 8 the league history and 9 the transfers.
+    /// club, then the newgens), 5 their contracts, 6 the managed club's squad, 8 the league history and 9 the transfers;
+    /// with staff, 3 their records and the human manager's (<see cref="People"/>) and 20 who holds the player reports.
     /// </summary>
     static byte[] Body(GameDescription game)
     {
         var players = game.Players.Concat(game.Newgens ?? []).ToList();
-        return new SectionWriter()
+        var writer = new SectionWriter()
             .Section(1, SectionWriter.Table(game.Clubs.Select(club => (IReadOnlyList<(string, object)>)
                 [("Cuid", club.Id), ("Cnam", club.Name), ("Ctcd", 7000 + club.Id)])))
             .Section(2, SectionWriter.Table(players.Select(player => (IReadOnlyList<(string, object)>)
                 [("Puid", player.Id), ("Pfna", player.FirstName), ("Psna", player.Surname), ("Pdob", Date(player.DateOfBirth)),
                  ("Pclb", player.ClubId), ("Pcab", player.CurrentAbility), ("Ppab", player.PotentialAbility),
-                 ("Phrp", 6000), ("Pcrp", 5500), ("Pwrp", 4000)])))
+                 ("Phrp", 6000), ("Pcrp", 5500), ("Pwrp", 4000)])));
+        if (game.Staff is { } staff)
+            writer.Section(3, People(game, staff, players.Count))
+                .Section(20, SectionWriter.Table(Enumerable.Range(0, staff.Count).Where(i => staff[i].HoldsPlayerReports)
+                    .Select(i => (IReadOnlyList<(string, object)>)[("Rrsp", 162), ("Rrow", players.Count + i + 1)])));
+        return writer
             .Section(5, SectionWriter.Table(players.Select((player, i) => (IReadOnlyList<(string, object)>)
                 [("Arow", i + 1), ("Aimp", 3), ("Awag", player.WageGbpPerWeek), ("Aexp", Date(new DateOnly(game.Date.Year + 3, 6, 30)))])))
             .Section(6, SectionWriter.Table([[("Stcd", 7000 + game.ManagerClubId), ("Sord", 0), ("Sbkt", "first"), ("Snam", "First Team"),
@@ -77,6 +83,72 @@ public static class SaveWriter
             .Section(13, SectionWriter.Table((game.Competitions ?? []).Take(1).Select(c => (IReadOnlyList<(string, object)>)
                 [("Dcmp", c.Id), ("Dclb", string.Join(',', game.Clubs.Where(club => club.DivisionId == c.Id).Select(club => club.Id)))])))
             .ToArray();
+    }
+
+    /// <summary>
+    /// The person records of section 3 that SaveStaffReader and ManagerProfiles find: each staff member's u32 stamp (his
+    /// place in the person list, from 0: after the players), his header (u32 id twice, u8 1, u16 0 entries) and record,
+    /// and his contract when he has a club; then the human manager's record, which no header marks. A record is a
+    /// 72-byte profile (u16 home, current and world reputation, u16 ability, i16 potential, a 10-byte run of formations
+    /// ending in 12, 52 attribute bytes), 36 bytes of store (+34 the specialism), 8 trait-mask bytes, the name block with
+    /// the client database's name id (Players.Count + 1 on for the staff, none for the manager) and the bio (LiveBioReader). A contract is
+    /// the 25-byte anchor, u32 expiry, then 44 bytes from the anchor u32 start, at +24 u32 the 1-based person row, +28
+    /// u32 team code, +36 u32 wage, +40 u8 job, +41 u8 title.
+    /// </summary>
+    static byte[] People(GameDescription game, IReadOnlyList<StandInStaff> staff, int players)
+    {
+        var body = new BinaryWriter(new MemoryStream());
+        for (int i = 0; i < staff.Count; i++)
+        {
+            var s = staff[i];
+            body.Write((uint)(players + i));
+            body.Write(s.Id);
+            body.Write(s.Id);
+            body.Write((byte)1);
+            body.Write((ushort)0);
+            Record(body, (uint)(game.Players.Count + i + 1), $"{s.FirstName} {s.Surname}", s.DateOfBirth, s.NationId);
+            if (s.ClubId == 0) continue;
+            body.Write([0x03, 0x04, 0, 0, 0, 0, 0, 0, 0, 0x6C, 0x07, 0, 0, 0, 0, 0, 0, .. Enumerable.Repeat((byte)0xFF, 8)]);
+            body.Write(Date(new DateOnly(game.Date.Year + 2, 6, 30)));
+            body.Write(new byte[15]);
+            body.Write(Date(new DateOnly(game.Date.Year - 1, 7, 1)));
+            body.Write(new byte[20]);
+            body.Write((uint)(players + i + 1));
+            body.Write(7000 + s.ClubId);
+            body.Write(0u);
+            body.Write((uint)s.WageGbpPerWeek);
+            body.Write([(byte)s.Job, 0]);
+        }
+
+        Record(body, uint.MaxValue, game.Manager, new DateOnly(1980, 1, 1), game.Nations?.FirstOrDefault()?.Id ?? 1);
+        return ((MemoryStream)body.BaseStream).ToArray();
+    }
+
+    static void Record(BinaryWriter body, uint nameId, string name, DateOnly born, int nationId)
+    {
+        foreach (ushort field in (ushort[])[5000, 4000, 3000, 120]) body.Write(field);
+        body.Write((short)140);
+        body.Write([0, 3, 5, 0, 0, 0, 0, 0, 0, 12]);
+        body.Write(Enumerable.Repeat((byte)70, 52).ToArray());
+        var store = new byte[36];
+        store[34] = 1;
+        body.Write(store);
+        body.Write(new byte[8]);
+        byte[] bytes = Encoding.UTF8.GetBytes(name);
+        body.Write(nameId);
+        body.Write((byte)0);
+        body.Write(nameId);
+        body.Write((byte)0);
+        body.Write(uint.MaxValue);
+        body.Write((byte)0);
+        body.Write((uint)bytes.Length);
+        body.Write(bytes);
+        body.Write(Date(born));
+        body.Write([(byte)bytes.Length, 1, 0, 2, 5]);
+        body.Write(nationId);
+        body.Write(Enumerable.Repeat((byte)10, 8).ToArray());
+        body.Write((byte)0);
+        body.Write(0u);
     }
 
     /// <summary>A date as the game stores it: year × 10000 + month × 100 + day.</summary>

@@ -15,15 +15,7 @@ public sealed class SaveDecoderTests : IDisposable
     [Fact]
     public void StandInSaveAppliedOntoItsDatabaseChangesPlayersAddsTheNewgenAndWritesTheClub()
     {
-        var game = GameDescription.Sample;
-        var version = DatabaseWriter.Write(Path.Combine(_folder, "install"), game);
-        var layer = new ShippedDatabaseDecoder(null).Decode(version, Path.Combine(_folder, "cache")).Layer;
-        string body = Path.Combine(_folder, "body"), client = Path.Combine(_folder, "client");
-        SaveContainer.Decompress(SaveWriter.Write(_folder, game), body);
-        ZstdContainer.EnsureDecompressed(version.ClientDb, client);
-        var header = new SaveHeader(game.CareerId, game.Date, [new SaveHuman(game.ManagerClubId, game.Manager, "Harbour Town")]);
-
-        var result = SaveDecoder.Apply(layer, body, client, header, new SaveSource("Career", body, client, "", DateTime.UtcNow));
+        var (layer, result) = Apply(GameDescription.Sample);
 
         Assert.Equal((2, 1), (result.Updated, result.Inserted));
         var players = layer["players"];
@@ -35,5 +27,41 @@ public sealed class SaveDecoderTests : IDisposable
         Assert.Equal(1, layer["save_league_history"].Rows);
         Assert.Equal(1, layer["save_transfers"].Rows);
         Assert.Equal("in", layer["save_transfers"].Column("Direction").GetText(0));
+    }
+
+    [Fact]
+    public void StandInSaveAppliedWritesItsStaffWithTheirContractsAndTheHumanManager()
+    {
+        var (layer, _) = Apply(GameDescription.Sample with
+        {
+            Staff = [new(5001, "Jo", "Kerr", new DateOnly(1975, 4, 2), 8, 99, 54, 2500, HoldsPlayerReports: true),
+                     new(5002, "Lu", "Penn", new DateOnly(1969, 9, 9), 7)],
+        });
+
+        var staff = layer["staff"];
+        var ids = Enumerable.Range(0, staff.Rows).Select(r => staff.Column("StaffId").GetInt(r)).ToList();
+        Assert.Equal([5001L, 5002L, SaveStaffReader.HumanStaffId], ids);
+        string?[] Text(int row, params string[] columns) => [.. columns.Select(c => staff.Column(c).GetText(row))];
+        Assert.Equal(["Jo Kerr", "1975-04-02", "First Team Coach", "2024-07-01", "2027-06-30"],
+            Text(0, "Name", "DateOfBirth", "Job", "ContractStartDate", "ContractExpiryDate"));
+        Assert.Equal((8L, 99L, 2500L), (staff.Column("NationId").GetInt(0)!.Value, staff.Column("ClubId").GetInt(0)!.Value, staff.Column("WageGbpPerWeek").GetInt(0)!.Value));
+        Assert.Equal(["Lu Penn", "No contract"], Text(1, "Name", "Job"));
+        Assert.Equal(["Ann Lee", "Manager", "1980-01-01"], Text(2, "Name", "Job", "DateOfBirth"));
+        Assert.Equal((7L, 99L), (staff.Column("NationId").GetInt(2)!.Value, staff.Column("ClubId").GetInt(2)!.Value));
+        // The responsibilities name the holder by person row: the staff row read from the save must be that row.
+        var meta = layer["meta"];
+        var holder = Enumerable.Range(0, meta.Rows).Single(r => meta.Column("Key").GetText(r) == SaveDecoder.PlayerReportsMetaKey);
+        Assert.Equal("5001", meta.Column("Value").GetText(holder));
+    }
+
+    private (CareerLayer Layer, SaveDecodeResult Result) Apply(GameDescription game)
+    {
+        var version = DatabaseWriter.Write(Path.Combine(_folder, "install"), game);
+        var layer = new ShippedDatabaseDecoder(null).Decode(version, Path.Combine(_folder, "cache")).Layer;
+        string body = Path.Combine(_folder, "body"), client = Path.Combine(_folder, "client");
+        SaveContainer.Decompress(SaveWriter.Write(_folder, game), body);
+        ZstdContainer.EnsureDecompressed(version.ClientDb, client);
+        var header = new SaveHeader(game.CareerId, game.Date, [new SaveHuman(game.ManagerClubId, game.Manager, "Harbour Town")]);
+        return (layer, SaveDecoder.Apply(layer, body, client, header, new SaveSource("Career", body, client, "", DateTime.UtcNow)));
     }
 }
