@@ -53,7 +53,8 @@ public static class SaveWriter
 
     /// <summary>
     /// Section 1 the clubs (team code = 7000 + id), 2 the players in play (the shipped ones with their reputations and
-    /// club, then the newgens), 5 their contracts, 6 the managed club's squad, 8 the league history and 9 the transfers;
+    /// club, then the newgens), 5 their contracts, 6 the managed club's squad, 8 the league history, 9 the transfers, 10 a
+    /// trophy, 11 a player's season stats, 12 the clubs' state, 13 the divisions and 14 an appearance;
     /// with staff, 3 their records and the human manager's (<see cref="People"/>) and 20 who holds the player reports.
     /// </summary>
     static byte[] Body(GameDescription game)
@@ -70,6 +71,7 @@ public static class SaveWriter
             writer.Section(3, People(game, staff, players.Count))
                 .Section(20, SectionWriter.Table(Enumerable.Range(0, staff.Count).Where(i => staff[i].HoldsPlayerReports)
                     .Select(i => (IReadOnlyList<(string, object)>)[("Rrsp", 162), ("Rrow", players.Count + i + 1)])));
+        IEnumerable<int> ManagedPlayer() => Enumerable.Range(0, players.Count).Where(i => players[i].ClubId == game.ManagerClubId).Take(1);
         return writer
             .Section(5, SectionWriter.Table(players.Select((player, i) => (IReadOnlyList<(string, object)>)
                 [("Arow", i + 1), ("Aimp", 3), ("Awag", player.WageGbpPerWeek), ("Aexp", Date(new DateOnly(game.Date.Year + 3, 6, 30)))])))
@@ -80,6 +82,14 @@ public static class SaveWriter
             .Section(9, SectionWriter.Table(game.Players.Where(p => p.ClubId == game.ManagerClubId).Take(1).Select(p => (IReadOnlyList<(string, object)>)
                 [("Xdat", Date(game.Date.AddDays(-20))), ("Xfrm", 7000 + game.Clubs.First(c => c.Id != game.ManagerClubId).Id), ("Xtot", 7000 + game.ManagerClubId),
                  ("Xfee", 1_000_000), ("Xprm", 1), ("Xknd", 0)])))
+            .Section(10, SectionWriter.Table((game.Competitions ?? []).Take(1).Select(c => (IReadOnlyList<(string, object)>)
+                [("Wcmp", c.Id), ("Wclb", game.ManagerClubId), ("Wdat", Date(game.Date.AddDays(-70))), ("Wgrp", 0), ("Widx", 0)])))
+            .Section(11, SectionWriter.Table(ManagedPlayer().Select(i => (IReadOnlyList<(string, object)>)
+                [("Srow", i + 1), ("Stcd", 7000 + game.ManagerClubId), ("Sapp", 3), ("Smin", 270), ("Sgls", 2), ("Sast", 1)])))
+            .Section(12, SectionWriter.Table(game.Clubs.Select(club => (IReadOnlyList<(string, object)>)
+                [("Cuid", club.Id), ("Crep", 6000), ("Cbal", 2_000_000)])))
+            .Section(14, SectionWriter.Table(ManagedPlayer().Select(i => (IReadOnlyList<(string, object)>)
+                [("Arow", i + 1), ("Atcd", 7000 + game.ManagerClubId), ("Adat", Date(game.Date.AddDays(-7))), ("Akin", 0), ("Amin", 90), ("Aavl", 90)])))
             .Section(13, SectionWriter.Table((game.Competitions ?? []).Take(1).Select(c => (IReadOnlyList<(string, object)>)
                 [("Dcmp", c.Id), ("Dclb", string.Join(',', game.Clubs.Where(club => club.DivisionId == c.Id).Select(club => club.Id)))])))
             .ToArray();

@@ -41,7 +41,7 @@ public sealed class SaveDecoderTests : IDisposable
         var staff = layer["staff"];
         var ids = Enumerable.Range(0, staff.Rows).Select(r => staff.Column("StaffId").GetInt(r)).ToList();
         Assert.Equal([5001L, 5002L, SaveStaffReader.HumanStaffId], ids);
-        string?[] Text(int row, params string[] columns) => [.. columns.Select(c => staff.Column(c).GetText(row))];
+        string[] Text(int row, params string[] columns) => [.. columns.Select(c => staff.Column(c).GetText(row) ?? "")];
         Assert.Equal(["Jo Kerr", "1975-04-02", "First Team Coach", "2024-07-01", "2027-06-30"],
             Text(0, "Name", "DateOfBirth", "Job", "ContractStartDate", "ContractExpiryDate"));
         Assert.Equal((8L, 99L, 2500L), (staff.Column("NationId").GetInt(0)!.Value, staff.Column("ClubId").GetInt(0)!.Value, staff.Column("WageGbpPerWeek").GetInt(0)!.Value));
