@@ -95,7 +95,7 @@ internal sealed class TrayShell : IDisposable
         _window.Activate();
     }
 
-    private SettingsActions Actions() => new(
+    internal SettingsActions Actions() => new(
         SignIn: () => _ = SignInAsync(),
         SignOut: _session.Clear,
         RefreshAccountAsync: () => _backroom.RefreshAsync(),
