@@ -375,8 +375,8 @@ internal sealed class SettingsWindow : Window
 
                 _signIn.Content = "Sign out";
                 // Resets the colours to the theme's, in case the signed-out look changed them.
-                _signIn.Background = null;
-                _signIn.Foreground = null;
+                _signIn.ClearValue(BackgroundProperty);
+                _signIn.ClearValue(ForegroundProperty);
             }
 
             _subscribe.IsVisible = !portraits.HasFaces;
