@@ -1,9 +1,12 @@
+using Backroom;
 using FMDbApp.Services;
 using FMMiniLoader.Installer;
 using FMPlayerDb;
 using FMPlugin.Contracts;
 using GameStandIn;
+using IxreVia.Application.Faces;
 using IxreVia.FacesTray.Services;
+using Microsoft.Extensions.Logging.Abstractions;
 
 namespace Program.Tests;
 
@@ -65,6 +68,46 @@ public sealed class CareerFilesTests : IDisposable
         await Until(() => _careers.Status.StartsWith("Ready: Earlier"));
         Assert.Equal(built, File.GetLastWriteTimeUtc(path));
         Assert.Equal(later.Date, _database.SaveGameDate);
+    }
+
+    [Fact]
+    public async Task ClubFaceCacheFetchesTheClubsNewgensOnlyForAPaidAccount()
+    {
+        DatabaseWriter.Write(Path.Combine(_root, "install"), _game);
+        SaveWriter.Write(Path.Combine(_root, "user"), _game);
+        _careers.Start();
+        await ReadyAt(_game.Date);
+
+        await using var site = await BackroomHost.StartAsync();
+        Environment.SetEnvironmentVariable("IXREVIA_API", site.Url);
+        Environment.SetEnvironmentVariable("TALNERO", site.Url);
+        string settings = Path.Combine(FmToolsFolders.RootFolder, "face-cache.json");
+        byte[]? kept = File.Exists(settings) ? File.ReadAllBytes(settings) : null;
+        try
+        {
+            FaceCacheShared.Write(FaceCacheShared.Read() with { KeepOffline = true });
+            var session = new Session(Path.Combine(_root, "session.dat"));
+            var backroom = new BackroomClient(session);
+            var store = new FaceCacheStore(Path.Combine(_root, "faces"), FmCustomPlayerImages.GetImagePath, () => long.MaxValue);
+            var faces = new ClubFaceCache(store, new FacePortraits(session, store, NullLogger<FacePortraits>.Instance), _database, _careers);
+            await FacesTests.SignInAsync(site.Url, backroom);
+
+            faces.Refresh();
+            await Task.Delay(2000);
+            Assert.Equal(0, store.TotalBytes);
+
+            site.Accounts.GrantFaces(AccountSite.Email, DateTimeOffset.UtcNow.AddDays(30));
+            Assert.Null(await backroom.RefreshAsync());
+            faces.Refresh();
+            await Until(() => store.Find("2002000010", 0) is not null);
+            Assert.Null(store.Find("1001", 0));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("IXREVIA_API", null);
+            Environment.SetEnvironmentVariable("TALNERO", null);
+            if (kept is null) File.Delete(settings); else File.WriteAllBytes(settings, kept);
+        }
     }
 
     [Fact]

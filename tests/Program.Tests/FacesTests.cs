@@ -98,34 +98,6 @@ public sealed class FacesTests : IAsyncLifetime
     }
 
     [Fact]
-    public async Task UnpaidAccountFetchesNothing()
-    {
-        await SignInAsync();
-        var portraits = _services.GetRequiredService<FacePortraits>();
-
-        await portraits.PrefetchAsync(Newgens(), "77", 2031);
-
-        Assert.False(portraits.HasFaces);
-        Assert.Equal(0, _store.TotalBytes);
-    }
-
-    [Fact]
-    public async Task PaidAccountFillsTheCacheWithTheNewgens()
-    {
-        await SignInAsync();
-        await PayAsync();
-        var portraits = _services.GetRequiredService<FacePortraits>();
-
-        await portraits.PrefetchAsync(Newgens(), "77", 2031);
-
-        var first = File.ReadAllBytes(_store.Find("101", 0)!);
-        var second = File.ReadAllBytes(_store.Find("102", 1)!);
-        Assert.Equal(Face[..4], first[..4]);
-        // Each face is drawn from the player's own fields.
-        Assert.NotEqual(first, second);
-    }
-
-    [Fact]
     public async Task HostServesFacesOnlyToAnEntitledAccount()
     {
         _store.Put("7", 0, Face);
@@ -143,22 +115,18 @@ public sealed class FacesTests : IAsyncLifetime
         Assert.NotNull(_store.Find("8", 0));
     }
 
-    private static List<FoundPlayer> Newgens() =>
-    [
-        PlayerRowMapper.ToFoundPlayer(new PlayerRow { UniqueId = 101, IsNewgen = true, SkinTone = 2, HairColour = 4 }),
-        PlayerRowMapper.ToFoundPlayer(new PlayerRow { UniqueId = 102, IsNewgen = true, HolderOrdinal = 1, SkinTone = 9 }),
-    ];
+    private Task SignInAsync() => SignInAsync(_site.Url, _services.GetRequiredService<BackroomClient>());
 
     /// <summary>Signs the session in through BackroomClient's code exchange, playing the browser's link step.</summary>
-    private async Task SignInAsync()
+    internal static async Task SignInAsync(string site, BackroomClient client)
     {
         const string verifier = "faces-test-verifier";
         var challenge = Convert.ToBase64String(SHA256.HashData(Encoding.UTF8.GetBytes(verifier)))
             .TrimEnd('=').Replace('+', '-').Replace('/', '_');
         using var browser = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
-        using var link = await browser.GetAsync($"{_site.Url}/account/link-app?port=1&state=s&challenge={challenge}");
+        using var link = await browser.GetAsync($"{site}/account/link-app?port=1&state=s&challenge={challenge}");
         var code = HttpUtility.ParseQueryString(link.Headers.Location!.Query)["code"]!;
-        await _services.GetRequiredService<BackroomClient>().ExchangeLinkCodeAsync(code, verifier, CancellationToken.None);
+        await client.ExchangeLinkCodeAsync(code, verifier, CancellationToken.None);
     }
 
     /// <summary>Only the test's own call into the stand-in pays; a refresh brings it in.</summary>
