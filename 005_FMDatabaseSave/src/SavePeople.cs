@@ -1,5 +1,3 @@
-using System.Text;
-
 namespace FMDatabase.Save;
 
 /// <summary>
@@ -107,7 +105,7 @@ public sealed record LiveBio(NameBlock Name, DateOnly? DateOfBirth, int NationCo
     DateOnly? MovedToNation)
 {
     /// <summary>Where the bio block starts (<see cref="PersonRecordLayout"/>).</summary>
-    public long BioStart => Name.SurnameFollows + 4 + Encoding.UTF8.GetByteCount(Name.FullBirthName ?? "");
+    public long BioStart => Name.BioStart;
 }
 
 /// <summary>
@@ -209,5 +207,5 @@ public sealed record SaveStaffMember(uint Key, long Row, ushort HomeReputation, 
     uint EmployerClubId, long? Wage, DateOnly? ContractStart, DateOnly? ContractExpiry)
 {
     /// <summary>Where his bio starts, when his name block was read.</summary>
-    public long? BioStart => Name is { } name ? name.SurnameFollows + 4 + Encoding.UTF8.GetByteCount(name.FullBirthName ?? "") : null;
+    public long? BioStart => Name?.BioStart;
 }

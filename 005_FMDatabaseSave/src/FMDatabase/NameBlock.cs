@@ -22,6 +22,9 @@ public readonly struct NameBlock(long start, long surnameFollows, uint firstId, 
 
     public string? FullBirthName { get; } = fullBirthName;
 
+    /// <summary>Where the bio block starts: just past the full birth name.</summary>
+    public long BioStart => SurnameFollows + 4 + Encoding.UTF8.GetByteCount(FullBirthName ?? "");
+
     /// <returns>The name block before the bio block at <paramref name="bio"/>, or null when none is there.</returns>
     public static NameBlock? Read(MappedFile data, long bio)
     {
