@@ -1,6 +1,5 @@
 // Stand-in for the game: writes the database version its install ships, in the layouts that FMDatabase's readers
 // describe (DatabaseTables, PeopleDatabase, PersonRecordLayout, NameBlock, SiComps.CompetitionRules).
-using System.Text;
 using FMDatabase;
 using IxreVia.Contracts.Import;
 using ZstdSharp;
@@ -90,20 +89,7 @@ public static class DatabaseWriter
             body.Write(new byte[5]);
             body.Write((byte)1);
             body.Write(1UL << (int)(p.Id % 16));
-            byte[] name = Encoding.UTF8.GetBytes($"{p.FirstName} {p.Surname}".Trim());
-            body.Write(first == 0 ? uint.MaxValue : (uint)first);
-            body.Write((byte)0);
-            body.Write(first == 0 ? uint.MaxValue : (uint)first);
-            body.Write((byte)0);
-            body.Write(uint.MaxValue);
-            body.Write((byte)0);
-            body.Write((uint)name.Length);
-            body.Write(name);
-            long b = records + body.BaseStream.Position;
-            body.Write(SaveWriter.Date(p.DateOfBirth));
-            body.Write([(byte)name.Length, 1, 0, 2, 5]);
-            body.Write(p.NationId);
-            body.Write(Enumerable.Repeat((byte)10, 8).ToArray());
+            long b = records + SaveWriter.NameAndBio(body, first == 0 ? uint.MaxValue : (uint)first, $"{p.FirstName} {p.Surname}".Trim(), p.DateOfBirth, p.NationId);
             body.Write((byte)(p.SecondNationId == 0 ? 0 : 1));
             if (p.SecondNationId != 0) body.Write([8, 9, 0, 50, .. BitConverter.GetBytes(p.SecondNationId), 1, 0, 0, 0, 0]);
             index.Write(p.Id);

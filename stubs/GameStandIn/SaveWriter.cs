@@ -144,6 +144,19 @@ public static class SaveWriter
         store[34] = 1;
         body.Write(store);
         body.Write(new byte[8]);
+        NameAndBio(body, nameId, name, born, nationId);
+        body.Write((byte)0);
+        body.Write(0u);
+    }
+
+    /// <summary>
+    /// The name block (the client database's name id as first name and surname, no common name, the full birth name) and
+    /// the bio up to its relationships (birth date, the name's length, appearance, nation, 8 personality bytes of 10), as
+    /// FMDatabase.NameBlock and PersonRecordLayout read them.
+    /// </summary>
+    /// <returns>Where the bio starts in <paramref name="body"/>'s stream.</returns>
+    internal static long NameAndBio(BinaryWriter body, uint nameId, string name, DateOnly born, int nationId)
+    {
         byte[] bytes = Encoding.UTF8.GetBytes(name);
         body.Write(nameId);
         body.Write((byte)0);
@@ -153,12 +166,12 @@ public static class SaveWriter
         body.Write((byte)0);
         body.Write((uint)bytes.Length);
         body.Write(bytes);
+        long bio = body.BaseStream.Position;
         body.Write(Date(born));
         body.Write([(byte)bytes.Length, 1, 0, 2, 5]);
         body.Write(nationId);
         body.Write(Enumerable.Repeat((byte)10, 8).ToArray());
-        body.Write((byte)0);
-        body.Write(0u);
+        return bio;
     }
 
     /// <summary>A date as the game stores it: year × 10000 + month × 100 + day.</summary>
