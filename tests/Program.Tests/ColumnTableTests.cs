@@ -3,7 +3,6 @@ using Apache.Arrow.Ipc;
 using Apache.Arrow.Types;
 using FMPlayerDb.Decode;
 using IxreVia.Contracts;
-using IxreVia.Contracts.Import;
 
 namespace Program.Tests;
 
@@ -110,38 +109,6 @@ public class ColumnTableTests
         finally
         {
             File.Delete(path);
-        }
-    }
-
-    [Fact]
-    public void DatCacheTurnsStaleWhenASourceFileChanges()
-    {
-        string root = Path.Combine(Path.GetTempPath(), $"dat-{Guid.NewGuid():N}");
-        Directory.CreateDirectory(root);
-        try
-        {
-            string File(string name)
-            {
-                string path = Path.Combine(root, name);
-                System.IO.File.WriteAllText(path, name);
-                return path;
-            }
-
-            var source = new FmDatabaseVersion("2600", root, File("people_db.dat"), File("client_db.dat"), File("lang_db.dat"));
-            var layer = new CareerLayer();
-            layer.Add(new CareerTable("meta", "CREATE TABLE meta (Key TEXT);", [("Key", CareerColumnKind.Text)], 0));
-            string folder = DatCache.FolderFor(Path.Combine(root, "cache"), source.Version);
-
-            Assert.False(DatCache.IsCurrent(source, folder));
-            DatCache.Write(new ShippedDecode(layer, 0, 0, 0, 0), source, folder);
-            Assert.True(DatCache.IsCurrent(source, folder));
-
-            System.IO.File.AppendAllText(source.ClientDb, "changed");
-            Assert.False(DatCache.IsCurrent(source, folder));
-        }
-        finally
-        {
-            Directory.Delete(root, recursive: true);
         }
     }
 

@@ -71,6 +71,7 @@ public sealed class ShippedDatabaseTests : IDisposable
     {
         var version = DatabaseWriter.Write(Path.Combine(_folder, "install"), GameDescription.Sample);
         string folder = DatCache.FolderFor(Cache, version.Version);
+        Assert.False(DatCache.IsCurrent(version, folder));
         DatCache.Write(new ShippedDatabaseDecoder().Decode(version, Cache), version, folder);
         string people = Path.Combine(Cache, "people_db_" + version.Version + ".bin");
 
