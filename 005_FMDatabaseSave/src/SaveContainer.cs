@@ -21,6 +21,8 @@ namespace FMDatabase.Save;
 /// <see cref="SaveStaffReader"/>); 4 the change journal; 5 contracts; 6 squads; 7 tactics; 8 league history; 9 transfer
 /// log; 10 trophies; 11 season stats; 12 club state; 13 divisions; 14 appearances; 15 future transfers; 16 interest;
 /// 17 match exposure; 18 training; 19 languages; 20 responsibilities; 21 squad dynamics. Each reader says its fields.
+/// No caller fixes the prefix, the header fields, the section numbers or the tags: they are the plainest that serve
+/// the readers.
 /// </summary>
 public static class SaveContainer
 {

@@ -112,6 +112,7 @@ public sealed record LiveBio(NameBlock Name, DateOnly? DateOfBirth, int NationCo
 /// Reads a person's record in section 3: a 72-byte profile (a staff member's is <see cref="SaveStaffReader"/>'s, a
 /// player's is zeros), 36 bytes of store, the 8 trait-mask bytes, the name block (<see cref="NameBlock"/>) and the bio
 /// (<see cref="PersonRecordLayout"/>); after the bio's relationships, u32 the day the person moved to his nation (0 none).
+/// SaveStaffReader fixes the profile; the rest is the plainest layout that serves the callers.
 /// </summary>
 public static class LiveBioReader
 {

@@ -16,7 +16,8 @@ namespace FMDatabase;
 /// Papp appearances); 2 club divisions (Cuid, Coid, Seas).</item>
 /// <item>world_rankings.dbc, not compressed: 1 points (Nuid nation, Npts points in thousandths).</item>
 /// </list>
-/// A date is an FmDate integer.
+/// A date is an FmDate integer. The callers fix only some section numbers and tags (7 Cexr, 11 Nefr/Nnfr/Nagr, 12
+/// NTRv/Nfrp); the other numbers and tags are the plainest that serve the readers.
 /// </summary>
 internal static class DatabaseTables
 {

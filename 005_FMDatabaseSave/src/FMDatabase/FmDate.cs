@@ -3,7 +3,7 @@ namespace FMDatabase;
 /// <summary>
 /// The game's dates as stored in its files. A record date is the u32 year × 10000 + month × 100 +
 /// day (2025-07-01 is 20250701); a date in the change journal is the u32 count of days since
-/// 1 January 1900.
+/// 1 January 1900. The callers fix only the year bounds; both encodings are the plainest that serve them.
 /// </summary>
 public static class FmDate
 {

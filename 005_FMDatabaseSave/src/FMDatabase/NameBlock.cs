@@ -7,6 +7,7 @@ namespace FMDatabase;
 /// A person's name ids and full birth name. The block ends where the bio block starts: at Start u32 first-name id, u8 0,
 /// u32 surname id, u8 0, u32 common-name id (0xFFFFFFFF none), u8 0; at SurnameFollows (Start + 15) u32 n and the n
 /// UTF-8 bytes of the full birth name. The bio block repeats n in its byte 4, which is how the block is found from it.
+/// No caller fixes this block; it is the plainest that serves them.
 /// </summary>
 public readonly struct NameBlock(long start, long surnameFollows, uint firstId, uint surnameId, uint commonId, string? fullBirthName)
 {

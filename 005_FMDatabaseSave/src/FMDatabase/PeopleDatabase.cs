@@ -4,6 +4,7 @@ namespace FMDatabase;
 /// A decompressed people database. Its body is numbered sections (<see cref="TaggedSections"/>): section 1 is the index,
 /// a u32 count and per person u32 unique id, u8 flags (bit 0: a player), and the u32 file offsets of the technical start,
 /// the bio start and the id slot; section 2 holds the records those offsets point into (<see cref="PersonRecordLayout"/>).
+/// No caller fixes the index or how a player is told apart: this is the plainest that gives them the offsets.
 /// </summary>
 public sealed class PeopleDatabase : IDisposable
 {

@@ -17,7 +17,9 @@ namespace FMDatabase;
 /// B+BioNation   u32 nation id; B+BioAdaptability 8 personality bytes (Adaptability, then PersonRecord.HiddenAttributes)
 /// B+BioRelationships  u8 count, then 13-byte relationships (PersonRelationships)
 /// </code>
-/// Dates are FmDate integers.
+/// Dates are FmDate integers. The callers fix T−45..T+53, T+82, T+TechWage (175), B, B+5..8, B+BioNation and
+/// B+BioAdaptability; where T, U and B lie, B+4, the contract and international fields, the trait mask, the name block
+/// and the relationships are the plainest layout that serves their readers.
 /// </summary>
 public sealed class PersonRecordLayout
 {

@@ -10,6 +10,7 @@ namespace FMDatabase;
 /// <para>A table is a payload of u32 row count, then per row a u16 field count and per field the 4
 /// ASCII bytes of its tag (Pdob, Cexr…), a u32 value length and the value. An integer value is 8
 /// bytes, little-endian and signed; a text value is UTF-8.</para>
+/// <para>No caller fixes this framing, so it is the plainest one that serves them.</para>
 /// </summary>
 public static class TaggedSections
 {

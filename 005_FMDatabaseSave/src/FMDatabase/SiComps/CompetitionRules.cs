@@ -62,6 +62,7 @@ public sealed record CompetitionRuleSet(IReadOnlyList<NationRules> Nations, IRea
 /// 7 permit rules (Scop, Suid, Ngen, Ptag, Psch scheme, Pnam, Pdec decision date, Pint, Pcas cash, Pcur currency, Pcos cost,
 /// Psta 1 for a staff rule).
 /// A nation's rows are those with its id and game; rows of a nation not known are left out and named among the unreadable members.
+/// No caller fixes this file's sections or tags; they are the plainest that serve the reader.
 /// </summary>
 public static class CompetitionRules
 {
