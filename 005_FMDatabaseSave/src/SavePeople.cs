@@ -1,5 +1,3 @@
-using System.Text;
-
 namespace FMDatabase.Save;
 
 /// <summary>
@@ -107,13 +105,14 @@ public sealed record LiveBio(NameBlock Name, DateOnly? DateOfBirth, int NationCo
     DateOnly? MovedToNation)
 {
     /// <summary>Where the bio block starts (<see cref="PersonRecordLayout"/>).</summary>
-    public long BioStart => Name.SurnameFollows + 4 + Encoding.UTF8.GetByteCount(Name.FullBirthName ?? "");
+    public long BioStart => Name.BioStart;
 }
 
 /// <summary>
 /// Reads a person's record in section 3: a 72-byte profile (a staff member's is <see cref="SaveStaffReader"/>'s, a
 /// player's is zeros), 36 bytes of store, the 8 trait-mask bytes, the name block (<see cref="NameBlock"/>) and the bio
 /// (<see cref="PersonRecordLayout"/>); after the bio's relationships, u32 the day the person moved to his nation (0 none).
+/// SaveStaffReader fixes the profile; the rest is the plainest layout that serves the callers.
 /// </summary>
 public static class LiveBioReader
 {
@@ -209,5 +208,5 @@ public sealed record SaveStaffMember(uint Key, long Row, ushort HomeReputation, 
     uint EmployerClubId, long? Wage, DateOnly? ContractStart, DateOnly? ContractExpiry)
 {
     /// <summary>Where his bio starts, when his name block was read.</summary>
-    public long? BioStart => Name is { } name ? name.SurnameFollows + 4 + Encoding.UTF8.GetByteCount(name.FullBirthName ?? "") : null;
+    public long? BioStart => Name?.BioStart;
 }
