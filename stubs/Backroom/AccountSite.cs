@@ -24,10 +24,15 @@ public sealed class AccountSite
     private readonly ConcurrentDictionary<string, (string Challenge, string Email, DateTimeOffset Expires)> _codes = new();
     private readonly ConcurrentDictionary<string, string> _refreshTokens = new();
     private readonly ConcurrentDictionary<string, DateTimeOffset> _facesUntil = new();
+    private readonly ConcurrentDictionary<string, DateTimeOffset> _issuedFacesUntil = new();
 
     /// <summary>Gives an account faces until a date. Tokens issued from now on carry it as
     /// <c>faces_until</c>; the account's holder sees it after a refresh. No endpoint reaches this.</summary>
     public void GrantFaces(string email, DateTimeOffset until) => _facesUntil[email] = until;
+
+    /// <summary>Whether this access token was issued here with a faces entitlement that runs past now.</summary>
+    internal bool HasFaces(string accessToken) =>
+        _issuedFacesUntil.TryGetValue(accessToken, out var until) && until > DateTimeOffset.UtcNow;
 
     internal void Map(WebApplication app)
     {
@@ -93,7 +98,8 @@ public sealed class AccountSite
             ["email"] = email,
             ["exp"] = new DateTimeOffset(expires).ToUnixTimeSeconds(),
         };
-        if (_facesUntil.TryGetValue(email, out var until))
+        var hasFaces = _facesUntil.TryGetValue(email, out var until);
+        if (hasFaces)
         {
             claims["faces_until"] = until.ToUnixTimeSeconds();
         }
@@ -102,9 +108,15 @@ public sealed class AccountSite
         _refreshTokens[refreshToken] = email;
         var header = Base64Url(JsonSerializer.SerializeToUtf8Bytes(new { alg = "none", typ = "JWT" }));
         var payload = Base64Url(JsonSerializer.SerializeToUtf8Bytes(claims));
+        var accessToken = $"{header}.{payload}.";
+        if (hasFaces)
+        {
+            _issuedFacesUntil[accessToken] = until;
+        }
+
         return new
         {
-            accessToken = $"{header}.{payload}.",
+            accessToken,
             accessTokenExpiresUtc = expires,
             refreshToken,
             user = new { email },

@@ -36,7 +36,7 @@ public sealed class BackroomHost : IAsyncDisposable
         var app = builder.Build();
         var accounts = new AccountSite();
         accounts.Map(app);
-        new FacesSite().Map(app);
+        new FacesSite(accounts).Map(app);
         await app.StartAsync();
         return new BackroomHost(app, accounts);
     }

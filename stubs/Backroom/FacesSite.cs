@@ -1,17 +1,16 @@
 // Stand-in: the IxreVia faces server, the maker's face renderer, which is not rebuilt here. It answers
 // a face request with a tiny PNG, one colour, made from the fields the request carries, so the tray's
-// own fetching and caching code can run with no network. It refuses a token that carries no faces
-// entitlement, read the way the tray reads it: tier "Admin", or faces_until after now.
+// own fetching and caching code can run with no network. It refuses any token but one the account
+// site issued with a faces entitlement that still runs.
 using System.Buffers.Binary;
-using System.Globalization;
 using System.IO.Compression;
 using System.Text;
-using System.Text.Json;
 
 namespace Backroom;
 
 /// <summary>The faces server's one endpoint, <c>POST /faces/draw</c>.</summary>
-public sealed class FacesSite
+/// <param name="accounts">The account site that issued the tokens it is shown.</param>
+public sealed class FacesSite(AccountSite accounts)
 {
     private const int Side = 8;
 
@@ -20,7 +19,7 @@ public sealed class FacesSite
         app.MapPost("/faces/draw", (HttpRequest request, DrawRequest body) =>
         {
             var header = request.Headers.Authorization.ToString();
-            if (!header.StartsWith("Bearer ", StringComparison.Ordinal) || !Entitled(header["Bearer ".Length..]))
+            if (!header.StartsWith("Bearer ", StringComparison.Ordinal) || !accounts.HasFaces(header["Bearer ".Length..]))
             {
                 return Results.Text("this account has no faces", statusCode: 403);
             }
@@ -41,42 +40,6 @@ public sealed class FacesSite
             };
             return Results.Bytes(Png(colour), "image/png");
         });
-    }
-
-    /// <summary>Whether the JWT's payload grants faces now, by the tray's own rule.</summary>
-    private static bool Entitled(string token)
-    {
-        var segments = token.Split('.');
-        if (segments.Length != 3)
-        {
-            return false;
-        }
-
-        try
-        {
-            var encoded = segments[1].Replace('-', '+').Replace('_', '/');
-            encoded = encoded.PadRight(encoded.Length + (4 - encoded.Length % 4) % 4, '=');
-            using var payload = JsonDocument.Parse(Convert.FromBase64String(encoded));
-            var claims = payload.RootElement;
-            if (claims.ValueKind != JsonValueKind.Object)
-            {
-                return false;
-            }
-
-            if (claims.TryGetProperty("tier", out var tier) && tier.ValueKind == JsonValueKind.String && tier.GetString() == "Admin")
-            {
-                return true;
-            }
-
-            return claims.TryGetProperty("faces_until", out var until)
-                   && (until.ValueKind == JsonValueKind.Number && until.TryGetInt64(out var seconds)
-                       || until.ValueKind == JsonValueKind.String && long.TryParse(until.GetString(), NumberStyles.Integer, CultureInfo.InvariantCulture, out seconds))
-                   && seconds > DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-        }
-        catch (Exception exception) when (exception is FormatException or JsonException)
-        {
-            return false;
-        }
     }
 
     /// <summary>An 8×8 PNG of one RGB colour: signature, IHDR, one zlib IDAT, IEND.</summary>
