@@ -38,14 +38,7 @@ public static partial class FmInstall
     /// </summary>
     static IEnumerable<string> SteamLibraries()
     {
-        string home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
-        string[] roots = OperatingSystem.IsWindows()
-            ? [Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), "Steam"),
-               Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "Steam")]
-            : OperatingSystem.IsMacOS()
-                ? [Path.Combine(home, "Library", "Application Support", "Steam")]
-                : [Path.Combine(home, ".steam", "steam"), Path.Combine(home, ".local", "share", "Steam")];
-        foreach (string root in roots.Where(Directory.Exists))
+        foreach (string root in SteamRoots().Where(Directory.Exists))
         {
             yield return root;
             string listing = Path.Combine(root, "steamapps", "libraryfolders.vdf");
@@ -59,6 +52,18 @@ public static partial class FmInstall
                 yield return match.Groups[1].Value.Replace(@"\\", @"\");
             }
         }
+    }
+
+    /// <summary>Where Steam's own folder usually is on this OS, the likeliest first.</summary>
+    internal static string[] SteamRoots()
+    {
+        string home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+        return OperatingSystem.IsWindows()
+            ? [Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), "Steam"),
+               Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "Steam")]
+            : OperatingSystem.IsMacOS()
+                ? [Path.Combine(home, "Library", "Application Support", "Steam")]
+                : [Path.Combine(home, ".steam", "steam"), Path.Combine(home, ".local", "share", "Steam")];
     }
 
     [GeneratedRegex("\"path\"\\s+\"([^\"]*)\"")]

@@ -20,11 +20,10 @@ public static partial class SteamLaunchOptions
     public static string? SteamFolderOverride { get; set; } =
         Environment.GetEnvironmentVariable("IXREVIA_STEAM_FOLDER") is { Length: > 0 } folder ? folder : null;
 
-    private static string SteamFolder => SteamFolderOverride ?? (OperatingSystem.IsMacOS()
-        ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Library", "Application Support", "Steam")
-        : OperatingSystem.IsWindows()
-            ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), "Steam")
-            : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".steam", "steam"));
+    private static string SteamFolder => SteamFolderOverride ?? FmInstall.SteamRoots()[0];
+
+    /// <summary>The name Steam's process runs under on this OS.</summary>
+    private static string SteamProcess => OperatingSystem.IsMacOS() ? "steam_osx" : "steam";
 
     /// <summary>The launch option that puts the loader into the game from this folder.</summary>
     public static string OptionFor(string game) =>
@@ -33,7 +32,7 @@ public static partial class SteamLaunchOptions
     /// <summary>Whether a process named as Steam's runs.</summary>
     public static bool IsSteamRunning()
     {
-        var processes = Process.GetProcessesByName(OperatingSystem.IsMacOS() ? "steam_osx" : "steam");
+        var processes = Process.GetProcessesByName(SteamProcess);
         foreach (var process in processes)
         {
             process.Dispose();
@@ -96,7 +95,7 @@ public static partial class SteamLaunchOptions
                 await Task.Delay(TimeSpan.FromSeconds(1));
             }
 
-            foreach (var process in Process.GetProcessesByName(OperatingSystem.IsMacOS() ? "steam_osx" : "steam"))
+            foreach (var process in Process.GetProcessesByName(SteamProcess))
             {
                 using (process)
                 {
