@@ -136,7 +136,8 @@ public sealed class FacesTests : IAsyncLifetime
         Assert.Null(await _services.GetRequiredService<BackroomClient>().RefreshAsync());
     }
 
-    private static int FreePort()
+    /// <summary>A loopback port that nothing listens on now.</summary>
+    internal static int FreePort()
     {
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();

@@ -1,6 +1,4 @@
-using System.Net;
 using System.Net.Http.Json;
-using System.Net.Sockets;
 using System.Web;
 using Backroom;
 using IxreVia.FacesTray.Services;
@@ -105,11 +103,7 @@ public sealed class SignInTests : IAsyncLifetime
     public async Task UnreachableSiteStopsSignInBeforeTheBrowserOpens()
     {
         // A loopback port that nothing listens on.
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        Environment.SetEnvironmentVariable("IXREVIA_API", $"http://127.0.0.1:{port}");
+        Environment.SetEnvironmentVariable("IXREVIA_API", $"http://127.0.0.1:{FacesTests.FreePort()}");
 
         var result = await _signIn.SignInAsync();
 
