@@ -43,11 +43,7 @@ public sealed class CareerFilesTests : IDisposable
     [Fact]
     public async Task BuildsTheNewestSaveRebuildsForALaterOneAndOnlyOpensForAnEarlierOne()
     {
-        DatabaseWriter.Write(Path.Combine(_root, "install"), _game);
-        SaveWriter.Write(Path.Combine(_root, "user"), _game);
-
-        _careers.Start();
-        await ReadyAt(_game.Date);
+        await BuildTheSampleAsync();
         string path = _database.DatabasePath;
         Assert.EndsWith($"2600_{_game.CareerId}.duckdb", path);
         Assert.True(_database.Read(query => query.HasComputedColumns()));
@@ -73,10 +69,7 @@ public sealed class CareerFilesTests : IDisposable
     [Fact]
     public async Task ClubFaceCacheFetchesTheClubsNewgensOnlyForAPaidAccount()
     {
-        DatabaseWriter.Write(Path.Combine(_root, "install"), _game);
-        SaveWriter.Write(Path.Combine(_root, "user"), _game);
-        _careers.Start();
-        await ReadyAt(_game.Date);
+        await BuildTheSampleAsync();
 
         await using var site = await BackroomHost.StartAsync();
         Environment.SetEnvironmentVariable("IXREVIA_API", site.Url);
@@ -117,6 +110,15 @@ public sealed class CareerFilesTests : IDisposable
         _careers.Start();
         await Until(() => _careers.Status.Contains("was not found"));
         Assert.False(_careers.IsBuilding);
+    }
+
+    /// <summary>The game installed with the sample save in its folder, and the watcher ready on it.</summary>
+    private async Task BuildTheSampleAsync()
+    {
+        DatabaseWriter.Write(Path.Combine(_root, "install"), _game);
+        SaveWriter.Write(Path.Combine(_root, "user"), _game);
+        _careers.Start();
+        await ReadyAt(_game.Date);
     }
 
     private Task ReadyAt(DateOnly date) =>
