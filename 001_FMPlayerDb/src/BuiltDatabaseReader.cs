@@ -11,8 +11,7 @@ public static class BuiltDatabaseReader
     /// </summary>
     public static IReadOnlyDictionary<string, string> ReadMeta(string path)
     {
-        var meta = new Dictionary<string, string>(StringComparer.Ordinal);
-        if (!File.Exists(path)) return meta;
+        if (!File.Exists(path)) return new Dictionary<string, string>(StringComparer.Ordinal);
         try
         {
             // Pooling off lets go of the file on dispose, so an upgrade can retire it straight after.
@@ -21,16 +20,12 @@ public static class BuiltDatabaseReader
                 DataSource = path, Mode = SqliteOpenMode.ReadOnly, Pooling = false,
             }.ToString());
             connection.Open();
-            using var command = connection.CreateCommand();
-            command.CommandText = "SELECT Key, Value FROM meta;";
-            using var reader = command.ExecuteReader();
-            while (reader.Read())
-                meta[reader.GetString(0)] = reader.IsDBNull(1) ? "" : Convert.ToString(reader.GetValue(1)) ?? "";
+            return CareerReadSchema.ReadMeta(connection);
         }
         catch (SqliteException)
         {
             // A file that is not a career database lists with its path, time and size alone.
+            return new Dictionary<string, string>(StringComparer.Ordinal);
         }
-        return meta;
     }
 }
