@@ -1,5 +1,6 @@
 using DuckDB.NET.Data;
 using FMDatabase;
+using FMPlayerDb;
 
 namespace FMScoring;
 
@@ -37,7 +38,7 @@ public sealed class EligibilityCalculator
         _reference = reference;
         _nationId = nationId;
         _gameDate = gameDate;
-        NationName = string.IsNullOrEmpty(reference.NationName(nationId)) ? null : reference.NationName(nationId);
+        NationName = reference.NationName(nationId) is { Length: > 0 } name ? name : null;
         CompetitionName = competitionName;
     }
 
@@ -53,14 +54,9 @@ public sealed class EligibilityCalculator
         DateOnly? gameDate)
     {
         ArgumentNullException.ThrowIfNull(reference);
-        string? competition = null;
-        if (competitionId is { } id)
-        {
-            using var command = connection.CreateCommand();
-            command.CommandText = "SELECT Name FROM competitions WHERE Id = $id;";
-            command.Parameters.Add(new DuckDBParameter("id", id));
-            competition = command.ExecuteScalar() as string;
-        }
+        var competition = competitionId is { } id
+            ? DuckBuild.Scalar(connection, "SELECT Name FROM competitions WHERE Id = $id;", ("id", id)) as string
+            : null;
         return new EligibilityCalculator(reference, nationId, competition, gameDate);
     }
 
