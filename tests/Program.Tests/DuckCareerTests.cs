@@ -27,7 +27,8 @@ public sealed class DuckCareerTests : IDisposable
         return path;
     }
 
-    private static string Rows(DuckDBConnection connection, string sql)
+    /// <summary>The rows <paramref name="sql"/> reads, columns joined by "|" and rows by ";", NULL as "null".</summary>
+    internal static string Rows(DuckDBConnection connection, string sql)
     {
         using var command = connection.CreateCommand();
         command.CommandText = sql;

@@ -1,4 +1,3 @@
-using DuckDB.NET.Data;
 using FMPlayerDb;
 using FMPlayerDb.Decode;
 using FMScoring;
@@ -40,9 +39,6 @@ public sealed class EligibilityTests : IDisposable
         var club = ManagedClub.From(new ManagedClubSummary(100, "Boss", "Our Club", 6000, false, null, 25, 1, 0));
         DuckBuild.WriteMeta(connection, new Dictionary<string, string>(ManagedClubResolver.ToMeta(club)) { ["SaveGameDate"] = gameDate });
 
-        var required = Rows(connection,
-            "SELECT column_name || ' ' || data_type FROM information_schema.columns WHERE table_name = 'players' AND is_nullable = 'NO' AND column_default IS NULL AND column_name <> 'UniqueId';")
-            .Split(';').Select(c => c.Split(' ')).ToArray();
         foreach (var (id, set) in new[]
         {
             (1, "NationId = 1, ClubId = 200, BirthYear = 1995, CurrentReputation = 5000"),
@@ -53,28 +49,16 @@ public sealed class EligibilityTests : IDisposable
             (6, "NationId = 3, ClubId = 200, BirthYear = 2010, CurrentReputation = 1000"),
         })
         {
-            var defaults = string.Join(", ", required.Select(c => c[1] == "VARCHAR" ? "''" : "0"));
-            DuckBuild.Execute(connection, $"INSERT INTO players (UniqueId, {string.Join(", ", required.Select(c => c[0]))}) VALUES ({id}, {defaults});");
-            DuckBuild.Execute(connection, $"UPDATE players SET {set} WHERE UniqueId = {id};");
+            DuckBuild.Execute(connection, PlayerQueryTests.InsertBlankPlayer, ("id", id));
+            DuckBuild.Execute(connection, $"UPDATE players SET {set} WHERE UniqueId = $id;", ("id", id));
         }
         return path;
-    }
-
-    private static string Rows(DuckDBConnection connection, string sql)
-    {
-        using var command = connection.CreateCommand();
-        command.CommandText = sql;
-        using var reader = command.ExecuteReader();
-        var rows = new List<string>();
-        while (reader.Read())
-            rows.Add(string.Join("|", Enumerable.Range(0, reader.FieldCount).Select(i => reader.IsDBNull(i) ? "null" : DuckValues.String(reader.GetValue(i)))));
-        return string.Join(";", rows);
     }
 
     private static string Read(string path, string sql)
     {
         using var connection = DuckBuild.Open(path);
-        return Rows(connection, sql);
+        return DuckCareerTests.Rows(connection, sql);
     }
 
     [Fact]

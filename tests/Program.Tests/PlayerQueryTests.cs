@@ -31,6 +31,16 @@ public sealed class PlayerQueryTests : IDisposable
         catch (IOException) { }
     }
 
+    /// <summary>Inserts player <c>$id</c> with every NOT NULL players column that has no default blank (zero or empty).</summary>
+    internal static string InsertBlankPlayer { get; } = BlankPlayerInsert();
+
+    private static string BlankPlayerInsert()
+    {
+        var required = SqlDdl.Definitions(CareerSchema.PlayersSql).Where(c => c.NotNull && c.Default is null && c.Name != "UniqueId").ToList();
+        return $"INSERT INTO players (UniqueId, {string.Join(", ", required.Select(c => c.Name))}) VALUES ($id, "
+            + string.Join(", ", required.Select(c => c.DeclaredType == "TEXT" ? "''" : "0")) + ");";
+    }
+
     /// <summary>
     /// A career file as a build leaves it: every table, the computed columns, three players (the
     /// third a newgen on his second holder) and one squad of the first and third. A scored file
@@ -42,13 +52,10 @@ public sealed class PlayerQueryTests : IDisposable
         using var connection = DuckCareer.OpenForWrite(path);
         DuckSchema.Create(connection);
         DuckSchema.EnsureComputedColumns(connection);
-        var required = SqlDdl.Definitions(CareerSchema.PlayersSql).Where(c => c.NotNull && c.Default is null && c.Name != "UniqueId").ToList();
-        var insert = $"INSERT INTO players (UniqueId, {string.Join(", ", required.Select(c => c.Name))}) VALUES ($id, "
-            + string.Join(", ", required.Select(c => c.DeclaredType == "TEXT" ? "''" : "0")) + ");";
         foreach (var (id, name, ability, newgen, holder, ordinal) in new[]
                  { (1L, "Ann Alpha", 120, 0, 10, 0), (2L, "Bob Alpha", 150, 0, 11, 0), (3L, "Cid Beta", 170, 1, 12, 1) })
         {
-            DuckBuild.Execute(connection, insert, ("id", id));
+            DuckBuild.Execute(connection, InsertBlankPlayer, ("id", id));
             DuckBuild.Execute(connection,
                 "UPDATE players SET Name = $name, CurrentAbility = $ability, IsNewgen = $newgen, HolderId = $holder, HolderOrdinal = $ordinal WHERE UniqueId = $id;",
                 ("id", id), ("name", name), ("ability", ability), ("newgen", newgen), ("holder", holder), ("ordinal", ordinal));
