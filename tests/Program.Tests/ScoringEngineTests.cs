@@ -7,11 +7,10 @@ public class ScoringEngineTests
 {
     private static readonly DevelopmentInputs Grown = new(28, 120, 130, 10, 10);
 
-    private static int[] Attributes(int value, params (string Name, int Value)[] overrides)
+    private static int[] Attributes(int value)
     {
         int[] attributes = ScoringAttributes.CreateVector();
         Array.Fill(attributes, value);
-        foreach ((string name, int set) in overrides) attributes[ScoringAttributes.IndexOf(name)] = set;
         return attributes;
     }
 
@@ -27,24 +26,6 @@ public class ScoringEngineTests
         PlayerScores scores = new() { UniqueId = 1 };
         new PlayerScoreCalculator(null, 26).Compute(attributes, positions, "", in development, scores);
         return scores;
-    }
-
-    [Fact]
-    public void BetterAtARolesKeyAttributesScoresHigherInTheRoleAndTheGroup()
-    {
-        int[] striker = Positions(("PosStriker", 20));
-        PlayerScores plain = Score(Attributes(10), striker, Grown);
-        PlayerScores poacher = Score(Attributes(10, ("Finishing", 18), ("OffTheBall", 18), ("Anticipation", 18)), striker, Grown);
-        int st = RolePlaybook.IndexOf("ST");
-        int role = RolePlaybook.Groups[st].InPossession.ToList().FindIndex(r => r.Name == "Poacher");
-
-        Assert.True(poacher.RolesInPossession[st][role] > plain.RolesInPossession[st][role]);
-        Assert.True(poacher.Assignment[st] > plain.Assignment[st]);
-        Assert.True(poacher.InPossession[st] > plain.InPossession[st]);
-        Assert.Equal("Poacher", poacher.BestRoleInPossession[st]);
-        Assert.Equal("ST", poacher.BestPositionKey);
-        Assert.Equal(poacher.Assignment[st], poacher.BestPositionScore);
-        Assert.True(poacher.FmRolesInPossession[st][role] > plain.FmRolesInPossession[st][role]);
     }
 
     [Fact]
@@ -91,7 +72,6 @@ public class ScoringEngineTests
     {
         Assert.Empty(RolePlaybook.Warnings);
         Assert.Empty(MatchEnginePlaybook.Warnings);
-        Assert.Equal(ScoringAttributes.Names.Count, ScoringAttributes.CreateVector().Length);
         string[] columns = [.. RolePlaybook.Groups.SelectMany(g => g.InPossession.Concat(g.OutOfPossession)).Select(r => r.Column)];
         Assert.Equal(columns.Length, columns.Distinct().Count());
         Assert.All(RolePlaybook.Groups.SelectMany(g => g.InPossession.Concat(g.OutOfPossession)), role => Assert.NotEmpty(role.Weights.Indexes));

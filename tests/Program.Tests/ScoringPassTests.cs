@@ -86,9 +86,11 @@ public sealed class ScoringPassTests : IDisposable
         Dictionary<string, object?> plain = first[1], poacher = first[2], centreBack = first[3];
         Assert.True(Convert.ToInt32(poacher["RoleSTIpPoacher"]) > Convert.ToInt32(plain["RoleSTIpPoacher"]));
         Assert.True(Convert.ToInt32(poacher["ScoreSTIp"]) > Convert.ToInt32(plain["ScoreSTIp"]));
+        Assert.True(Convert.ToInt32(poacher["ScoreST"]) > Convert.ToInt32(plain["ScoreST"]));
         Assert.True(Convert.ToInt32(poacher["FmRoleRatingSTIpPoacher"]) > Convert.ToInt32(plain["FmRoleRatingSTIpPoacher"]));
         Assert.Equal("Poacher", poacher["BestRoleSTIp"]);
         Assert.Equal("ST", poacher["BestPositionKey"]);
+        Assert.Equal(poacher["ScoreST"], poacher["BestPositionScore"]);
         Assert.Equal("CB", centreBack["BestPositionKey"]);
         Assert.True(Convert.ToInt32(centreBack["DevelopmentScore"]) > Convert.ToInt32(plain["DevelopmentScore"]));
         Assert.All(first.Values, row =>
