@@ -1,4 +1,5 @@
 using System.Globalization;
+using FMDatabase;
 
 namespace FMScoring;
 
@@ -14,9 +15,6 @@ public static class PlayerProjectionPass
         if (meta.TryGetValue("GameEdition", out string? edition)
             && int.TryParse(edition, NumberStyles.None, CultureInfo.InvariantCulture, out int number) && number > 0)
             return number;
-        string version = meta.GetValueOrDefault("GameDatabaseVersion", "");
-        return version.Length >= 2 && char.IsAsciiDigit(version[0]) && char.IsAsciiDigit(version[1])
-            ? (version[0] - '0') * 10 + (version[1] - '0')
-            : 0;
+        return PersonRecordLayout.GameOfDatabaseVersion(meta.GetValueOrDefault("GameDatabaseVersion", "")) ?? 0;
     }
 }
