@@ -133,10 +133,40 @@ public static partial class SaveDecoder
             bios.Add(bio);
         }
 
+        // The eligibility tables: a resolved player whose bio the save holds keeps the second nations, settled statuses
+        // and division games his bio's relationships list, and loses the rest.
+        var knownNations = new HashSet<long>();
+        if (layer.Find("nations") is { } nationTable)
+            for (var row = 0; row < nationTable.Rows; row++) if (nationTable.Column("Id").GetInt(row) is { } n) knownNations.Add(n);
+        var eligibility = EligibilityTables.Where(name => layer.Find(name) is not null).Select(name => (Name: name, Rows: new EligibilityRows(layer[name]),
+            Shipped: Enumerable.Range(0, layer[name].Rows).ToLookup(r => layer[name].Columns[0].GetInt(r)!.Value, r => layer[name].Columns[1].GetInt(r)!.Value)))
+            .ToList();
+        for (var i = 0; i < resolved.Count; i++)
+        {
+            if (bios[i] is not { } bio) continue;
+            var uid = resolved[i].Uid!.Value;
+            var facts = EligibilityCollector.Collect(save, uid, (int)bio.BioStart, n => knownNations.Contains(n), layout);
+            foreach (var (name, rows, shipped) in eligibility)
+            {
+                IEnumerable<(long Nation, long? Value)> read = name switch
+                {
+                    "player_second_nation" => facts?.SecondNations.Select(s => ((long)s.NationId, (long?)s.Info)) ?? [],
+                    "player_settled_status" => facts?.SettledStatusNations.Select(n => ((long)n, (long?)null)) ?? [],
+                    _ => facts?.DivisionGames.Select(d => ((long)d.NationId, (long?)d.Games)) ?? [],
+                };
+                var listed = read.ToList();
+                foreach (var nation in shipped[uid].Except(listed.Select(l => l.Nation))) rows.Remove(uid, nation);
+                foreach (var (nation, value) in listed) rows.TryAdd(uid, nation, value);
+            }
+        }
+
         // The clubs: team codes, state, divisions, and the managed club.
-        var clubByCode = DatabaseTables.Read(save, 1).Where(r => r.Int("Ctcd") is not null && r.Int("Cuid") is not null)
+        var clubRows = DatabaseTables.Read(save, 1);
+        var clubByCode = clubRows.Where(r => r.Int("Ctcd") is not null && r.Int("Cuid") is not null)
             .GroupBy(r => (uint)r.Int("Ctcd")!.Value).ToDictionary(g => g.Key, g => (uint)g.First().Int("Cuid")!.Value);
         AddTeamCodes(layer, clubByCode, clubTable);
+        AddClubParents(layer, clubRows.Where(r => r.Int("Cuid") is not null && r.Int("Cpar") is > 0)
+            .GroupBy(r => (uint)r.Int("Cuid")!.Value).ToDictionary(g => g.Key, g => (uint)g.First().Int("Cpar")!.Value));
         ApplySaveClubState(layer, save, edition);
         var (divisions, candidates) = ApplyClubDivisions(layer, columns, save, gameDate);
         var managed = ResolveManagedClub(header, layer["club_state"], columns);
@@ -176,6 +206,19 @@ public static partial class SaveDecoder
         AddPersonRelationships(layer, save, resolved, [.. bios], index, nationIndex, layout, present, cancellationToken);
         AddPersonLanguages(layer, save, resolved, [.. bios], nationIndex, layout, present, cancellationToken);
         AddSquadDynamics(layer, SaveSquadDynamicsReader.Read(save, index.ResolveRow));
+
+        // A save that carries the full named index holds every player still in play: a shipped player it lacks is taken
+        // out, with his squad memberships, season stats, league seasons and eligibility rows.
+        HashSet<long>? keep = null;
+        if (LiveRecordReader.CarriesFullIndex(save))
+        {
+            keep = [.. resolved.Select(r => (long)r.Uid!.Value)];
+            PruneByUniqueId(layer, "players", keep);
+            PruneByUniqueId(layer, "player_league_seasons", keep);
+            PruneSquadPlayers(layer, keep);
+            PruneSeasonStats(layer, keep);
+        }
+        foreach (var (_, rows, _) in eligibility) rows.Write(layer, keep);
         UpsertMeta(layer, new Dictionary<string, string>
         {
             [WageReaderMetaKey] = WageReader,
@@ -190,7 +233,7 @@ public static partial class SaveDecoder
         });
         return new SaveDecodeResult(records.Count, resolved.Count, updated, inserted, named, withBio, duplicates, 0, nations, 0,
             personality, wages, caps, contracted, renamed, 0, 0, false, placed, 0, 0, clubByCode.Count, 0, 0, 0, 0, false, 0,
-            divisions, 0, squadCount.Squads, squadCount.Members, trophies, managed, season,
+            divisions, keep is null ? 0 : rowByUid.Keys.Count(uid => !keep.Contains(uid)), squadCount.Squads, squadCount.Members, trophies, managed, season,
             InterestReportsRead: interestRead, InterestVerdictsRead: verdicts);
     }
 

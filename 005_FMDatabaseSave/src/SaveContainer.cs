@@ -17,10 +17,11 @@ namespace FMDatabase.Save;
 /// decompressed body is numbered sections framed as <see cref="TaggedSections"/> says: 1 the clubs
 /// table (Cuid id, Cnam name), 2 the players table (Puid id, Pfna first name, Psna surname, Pdob
 /// date of birth as FmDate, Pclb club id, Pcab current ability, Ppab potential ability). The save readers add: 1 Ctcd
-/// team code; 2 the live records (<see cref="LiveRecordReader"/>); 3 the person records (<see cref="LiveBioReader"/>,
+/// team code and Cpar parent club id (none for a club without one); 2 the live records (<see cref="LiveRecordReader"/>); 3 the person records (<see cref="LiveBioReader"/>,
 /// <see cref="SaveStaffReader"/>); 4 the change journal; 5 contracts; 6 squads; 7 tactics; 8 league history; 9 transfer
 /// log; 10 trophies; 11 season stats; 12 club state; 13 divisions; 14 appearances; 15 future transfers; 16 interest;
-/// 17 match exposure; 18 training; 19 languages; 20 responsibilities; 21 squad dynamics. Each reader says its fields.
+/// 17 match exposure; 18 training; 19 languages; 20 responsibilities; 21 squad dynamics; 22 the person index's extent
+/// (<see cref="LiveRecordReader.CarriesFullIndex"/>). Each reader says its fields.
 /// No caller fixes the prefix, the header fields, the section numbers or the tags: they are the plainest that serve
 /// the readers.
 /// </summary>

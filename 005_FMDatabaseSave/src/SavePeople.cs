@@ -69,6 +69,13 @@ public static class LiveRecordReader
             RoleRatings = row.Int32("Prip") is { } ip && row.Int32("Prop") is { } oop ? (ip, oop) : null,
         })];
 
+    /// <summary>
+    /// Whether the players table holds every named person in play: section 22, the person index's extent, a row with
+    /// Ifll 1. A shipped player missing from such a save is out of play; missing from a save without it, he may only be
+    /// unloaded.
+    /// </summary>
+    public static bool CarriesFullIndex(MappedFile save) => DatabaseTables.Read(save, 22).Any(r => r.Int("Ifll") == 1);
+
     /// <summary>A stored attribute (1–100) on the 1–20 scale.</summary>
     public static int ToDisplay(byte stored) => (stored + 4) / 5;
 

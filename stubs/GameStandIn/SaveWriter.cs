@@ -54,7 +54,8 @@ public static class SaveWriter
     /// <summary>
     /// Section 1 the clubs (team code = 7000 + id), 2 the players in play (the shipped ones with their reputations and
     /// club, then the newgens), 5 their contracts, 6 the managed club's squad, 8 the league history, 9 the transfers, 10 a
-    /// trophy, 11 a player's season stats, 12 the clubs' state, 13 the divisions and 14 an appearance;
+    /// trophy, 11 a player's season stats, 12 the clubs' state, 13 the divisions, 14 an appearance
+    /// and 22 the mark that section 2 is the full named index (the stand-in's saves hold every player in play);
     /// with staff, 3 their records and the human manager's (<see cref="People"/>) and 20 who holds the player reports.
     /// </summary>
     static byte[] Body(GameDescription game)
@@ -92,6 +93,7 @@ public static class SaveWriter
                 [("Arow", i + 1), ("Atcd", 7000 + game.ManagerClubId), ("Adat", Date(game.Date.AddDays(-7))), ("Akin", 0), ("Amin", 90), ("Aavl", 90)])))
             .Section(13, SectionWriter.Table((game.Competitions ?? []).Take(1).Select(c => (IReadOnlyList<(string, object)>)
                 [("Dcmp", c.Id), ("Dclb", string.Join(',', game.Clubs.Where(club => club.DivisionId == c.Id).Select(club => club.Id)))])))
+            .Section(22, SectionWriter.Table([[("Ifll", 1)]]))
             .ToArray();
     }
 

@@ -54,12 +54,27 @@ public sealed class SaveDecoderTests : IDisposable
         Assert.Equal("5001", meta.Column("Value").GetText(holder));
     }
 
-    private (CareerLayer Layer, SaveDecodeResult Result) Apply(GameDescription game)
+    [Fact]
+    public void ShippedPlayerMissingFromAFullIndexSaveIsTakenOutWithHisRows()
+    {
+        var game = GameDescription.Sample;
+        var (layer, result) = Apply(game, game with { Players = [game.Players[0]] });
+
+        Assert.Equal(1, result.PlayersRemovedAsUnloaded);
+        var players = layer["players"];
+        Assert.DoesNotContain(1002L, Enumerable.Range(0, players.Rows).Select(r => players.Column("UniqueId").GetInt(r)));
+        var nations = layer["player_second_nation"];
+        Assert.Equal([(1001L, 8L)], Enumerable.Range(0, nations.Rows)
+            .Select(r => (nations.Column("UniqueId").GetInt(r)!.Value, nations.Column("NationId").GetInt(r)!.Value)));
+    }
+
+    /// <summary>Applies <paramref name="saved"/>'s save (by default <paramref name="game"/>'s) onto <paramref name="game"/>'s decoded database.</summary>
+    private (CareerLayer Layer, SaveDecodeResult Result) Apply(GameDescription game, GameDescription? saved = null)
     {
         var version = DatabaseWriter.Write(Path.Combine(_folder, "install"), game);
         var layer = new ShippedDatabaseDecoder(null).Decode(version, Path.Combine(_folder, "cache")).Layer;
         string body = Path.Combine(_folder, "body"), client = Path.Combine(_folder, "client");
-        SaveContainer.Decompress(SaveWriter.Write(_folder, game), body);
+        SaveContainer.Decompress(SaveWriter.Write(_folder, saved ?? game), body);
         ZstdContainer.EnsureDecompressed(version.ClientDb, client);
         var header = new SaveHeader(game.CareerId, game.Date, [new SaveHuman(game.ManagerClubId, game.Manager, "Harbour Town")]);
         return (layer, SaveDecoder.Apply(layer, body, client, header, new SaveSource("Career", body, client, "", DateTime.UtcNow)));
