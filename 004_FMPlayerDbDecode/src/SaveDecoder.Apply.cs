@@ -51,7 +51,7 @@ public static partial class SaveDecoder
         var present = rowByUid.Keys.ToHashSet();
         var contracts = SaveAgreedImportance.Read(save);
         int updated = 0, inserted = 0, named = 0, withBio = 0, duplicates = 0, personality = 0, wages = 0, caps = 0, contracted = 0,
-            nations = 0, placed = 0, renamed = 0;
+            nations = 0, placed = 0, renamed = 0, repaired = 0, contested = 0;
         var resolved = new List<LiveRecord>();
         var bios = new List<LiveBio?>();
         var resolvedUids = new HashSet<uint>();
@@ -71,6 +71,8 @@ public static partial class SaveDecoder
             {
                 columns.WriteLive(row, record, attributes);
                 updated++;
+                if (bio?.DateOfBirth is { } savedBirth && TryParseIsoDate(columns.DateOfBirth.GetText(row), out var heldBirth) && savedBirth != heldBirth)
+                    contested++;
                 if (bio?.Personality is { } values)
                 {
                     for (var i = 0; i < columns.Personality.Length; i++) columns.Personality[i].SetInt(row, values[i]);
@@ -82,6 +84,14 @@ public static partial class SaveDecoder
                     var identity = Identity(changed, null, bio, layer);
                     columns.WriteIdentityUpdate(row, identity with { DateOfBirth = dateOverrides.TryGetValue(uid, out var dob) ? dob : null });
                     renamed++;
+                }
+                else if (bio is not null && Identity(default, names, bio, layer) is var fromBio &&
+                    Rewrites(uid, fromBio, dateOverrides.TryGetValue(uid, out var journalBirth) ? journalBirth : null))
+                {
+                    // A row the save reuses in the created band, or a named one in the shared band whose birth date the
+                    // journal contradicts, takes the identity the save's bio gives.
+                    columns.WriteIdentityUpdate(row, fromBio);
+                    if (IsInCreatedBand(uid)) renamed++; else repaired++;
                 }
                 if (contract is not null)
                 {
@@ -232,7 +242,7 @@ public static partial class SaveDecoder
             ["SaveClubRate"] = ClubRate(season).ToString("0.###", CultureInfo.InvariantCulture),
         });
         return new SaveDecodeResult(records.Count, resolved.Count, updated, inserted, named, withBio, duplicates, 0, nations, 0,
-            personality, wages, caps, contracted, renamed, 0, 0, false, placed, 0, 0, clubByCode.Count, 0, 0, 0, 0, false, 0,
+            personality, wages, caps, contracted, renamed, repaired, contested, false, placed, 0, 0, clubByCode.Count, 0, 0, 0, 0, false, 0,
             divisions, keep is null ? 0 : rowByUid.Keys.Count(uid => !keep.Contains(uid)), squadCount.Squads, squadCount.Members, trophies, managed, season,
             InterestReportsRead: interestRead, InterestVerdictsRead: verdicts);
     }
