@@ -229,8 +229,8 @@ public sealed class SeasonStatDerivedPass
         // Any DuckDB error raised inside is reported as false, not thrown.
         try
         {
-            if (connection.TableExists("player_season_percentile")
-                && !IsCurrentShape(connection))
+            if (!connection.TableExists("player_season_percentile")
+                || !IsCurrentShape(connection))
             {
                 return true;
             }

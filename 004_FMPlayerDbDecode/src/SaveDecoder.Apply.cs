@@ -50,7 +50,7 @@ public static partial class SaveDecoder
             }
         var present = rowByUid.Keys.ToHashSet();
         var contracts = SaveAgreedImportance.Read(save);
-        int updated = 0, inserted = 0, named = 0, withBio = 0, duplicates = 0, personality = 0, wages = 0, caps = 0, contracted = 0,
+        int updated = 0, inserted = 0, named = 0, withBio = 0, duplicates = 0, personality = 0, wages = 0, contracted = 0,
             nations = 0, placed = 0, renamed = 0, repaired = 0, contested = 0;
         var resolved = new List<LiveRecord>();
         var bios = new List<LiveBio?>();
@@ -112,7 +112,6 @@ public static partial class SaveDecoder
                 {
                     columns.InternationalCaps.SetInt(row, capCount);
                     columns.InternationalGoals.SetInt(row, record.InternationalGoals);
-                    caps++;
                 }
             }
             else if (IsCreatedInPlay(uid, dateOverrides, changesetNames))
@@ -128,6 +127,8 @@ public static partial class SaveDecoder
                 if (bio is not null) withBio++;
             }
             else continue;
+            // Every row the save gave a live record is in a loaded league.
+            columns.IsInLoadedLeague.SetInt(row, 1);
             if (record.ClubId is { } clubId && clubTable.Find(clubId) is { } club)
             {
                 columns.ClubId.SetInt(row, clubId);
@@ -136,7 +137,13 @@ public static partial class SaveDecoder
                 columns.ClubSource.SetText(row, SaveDivisionSource);
                 placed++;
             }
-            if (bio is { NationCode: > 0 } && nationIndex.NationId(bio.NationCode) is { } nationId && columns.NationId.GetInt(row) != nationId) nations++;
+            if (bio is { NationCode: > 0 } && nationIndex.NationId(bio.NationCode) is { } nationId && columns.NationId.GetInt(row) != nationId
+                && Identity(default, null, bio, layer) is { Nation: not null } bioNation)
+            {
+                // Only the nation: an unnamed identity without a birth date leaves the rest of the row as it was.
+                columns.WriteIdentityUpdate(row, bioNation with { DateOfBirth = null });
+                nations++;
+            }
             if (AppearanceReader.Read(journalByUid[uid]) is { } appearance) columns.WriteAppearance(row, appearance);
             columns.RecomputeDerived(row, gameDate);
             resolved.Add(record);
@@ -242,7 +249,7 @@ public static partial class SaveDecoder
             ["SaveClubRate"] = ClubRate(season).ToString("0.###", CultureInfo.InvariantCulture),
         });
         return new SaveDecodeResult(records.Count, resolved.Count, updated, inserted, named, withBio, duplicates, 0, nations, 0,
-            personality, wages, caps, contracted, renamed, repaired, contested, false, placed, 0, 0, clubByCode.Count, 0, 0, 0, 0, false, 0,
+            personality, wages, 0, contracted, renamed, repaired, contested, false, placed, 0, 0, clubByCode.Count, 0, 0, 0, 0, false, 0,
             divisions, keep is null ? 0 : rowByUid.Keys.Count(uid => !keep.Contains(uid)), squadCount.Squads, squadCount.Members, trophies, managed, season,
             InterestReportsRead: interestRead, InterestVerdictsRead: verdicts);
     }

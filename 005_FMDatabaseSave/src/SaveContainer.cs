@@ -37,8 +37,8 @@ public static class SaveContainer
     {
         using var source = new FileStream(savePath, FileMode.Open, FileAccess.Read, FileShare.Read);
         Span<byte> prefix = stackalloc byte[PrefixLength];
-        source.ReadExactly(prefix);
-        if (!SaveHeaderReader.IsWhole(prefix, source.Length, out int headerLength)) throw new InvalidDataException($"{savePath} is no whole save.");
+        if (source.ReadAtLeast(prefix, PrefixLength, throwOnEndOfStream: false) < PrefixLength
+            || !SaveHeaderReader.IsWhole(prefix, source.Length, out int headerLength)) throw new InvalidDataException($"{savePath} is no whole save.");
         source.Position = PrefixLength + headerLength;
         using var body = new DecompressionStream(source);
         using var target = new FileStream(bodyPath, FileMode.Create, FileAccess.Write);

@@ -48,6 +48,8 @@ public sealed class CareerFilesTests : IDisposable
         Assert.EndsWith($"2600_{_game.CareerId}.duckdb", path);
         Assert.True(_database.Read(query => query.HasComputedColumns()));
         Assert.Equal(120, _database.Read(query => query.FindById(1001))!.CurrentAbility);
+        // The passes ran on the save's meta: every player has a verdict and a band.
+        Assert.Equal("True", EligibilityTests.Read(path, "SELECT bool_and(WorkPermitStatus IS NOT NULL AND JoinLikelihoodBand IS NOT NULL) FROM players;"));
 
         var later = _game.Later();
         SaveWriter.Write(Path.Combine(_root, "user"), later);
@@ -55,6 +57,8 @@ public sealed class CareerFilesTests : IDisposable
         await ReadyAt(later.Date);
         Assert.Equal(125, _database.Read(query => query.FindById(1001))!.CurrentAbility);
         Assert.NotNull(_database.Read(query => query.FindById(2_002_000_011)));
+        // The season is ranked after the carry, which drops the earlier file's percentiles.
+        Assert.Equal("1", EligibilityTests.Read(path, "SELECT COUNT(*) FROM player_season_percentile WHERE PlayerUniqueId = 1001;"));
         DateTime built = File.GetLastWriteTimeUtc(path);
 
         // An earlier save of the same career adds nothing: the database is only opened.

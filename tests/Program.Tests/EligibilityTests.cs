@@ -55,7 +55,7 @@ public sealed class EligibilityTests : IDisposable
         return path;
     }
 
-    private static string Read(string path, string sql)
+    internal static string Read(string path, string sql)
     {
         using var connection = DuckBuild.Open(path);
         return DuckCareerTests.Rows(connection, sql);

@@ -125,6 +125,9 @@ public sealed class SeasonTests : IDisposable
         Assert.Equal(0, SeasonRankCarry.Stage(career, next));
         using var connection = DuckBuild.Open(next);
         Assert.False(SeasonRankCarry.IsStaged(connection));
+        // A file without the percentile store, as a legacy career upgraded, needs a run.
+        DuckBuild.Execute(connection, "DROP TABLE player_season_percentile;");
+        Assert.True(SeasonStatDerivedPass.NeedsRun(connection));
         var result = new SeasonStatDerivedPass().Apply(connection);
         Assert.Equal((24, 0), (result.PlayerSeasons, result.CarriedSeasons));
     }

@@ -13,9 +13,9 @@ namespace FMDbApp.Services;
 
 /// <summary>
 /// Builds a career database from a save: the game's database version decoded (or taken from its
-/// cache), the save applied onto it, the layer written into DuckDB, the scoring, eligibility,
-/// join-likelihood and season passes run, the season history of the slot's earlier file carried
-/// in and the meta written. The build happens beside the slot and replaces it only when whole;
+/// cache), the save applied onto it, the layer written into DuckDB, the meta written, the scoring,
+/// eligibility and join-likelihood passes run, the season history of the slot's earlier file carried
+/// in and the season's stats ranked. The build happens beside the slot and replaces it only when whole;
 /// the player-database service lets go of the slot's file for that moment.
 /// </summary>
 public sealed class DatabaseBuildService(PlayerDatabaseService database)
@@ -62,22 +62,7 @@ public sealed class DatabaseBuildService(PlayerDatabaseService database)
                     DuckSchema.EnsureTable(connection, table);
             }
 
-            await new PlayerScoringPass().RunAsync(building,
-                new Progress<ScoringProgress>(p => Stage(p.Stage.ToLowerInvariant())), cancellationToken);
-            await new EligibilityPass().RunAsync(building,
-                new Progress<EligibilityProgress>(p => Stage(p.Stage.ToLowerInvariant())), cancellationToken);
-            await new JoinLikelihoodPass().RunAsync(building,
-                new Progress<JoinLikelihoodProgress>(p => Stage(p.Stage.ToLowerInvariant())), cancellationToken);
-            Stage("ranking the season's stats");
-            new SeasonStatDerivedPass().Apply(building, cancellationToken: cancellationToken);
-
-            if (slot.CarrySeasons && File.Exists(slot.Path))
-            {
-                Stage("carrying the earlier seasons");
-                SeasonHistory.CarryIntoBuild(slot.Path, building, FmSeason.Label(header.GameDate),
-                    cancellationToken: cancellationToken);
-            }
-
+            // The passes read the save's date and managed club from the meta.
             Dictionary<string, string> meta = new()
             {
                 ["GameDatabaseVersion"] = release.Version,
@@ -91,6 +76,26 @@ public sealed class DatabaseBuildService(PlayerDatabaseService database)
                 foreach (var (key, value) in ManagedClubResolver.ToMeta(ManagedClub.From(club)))
                     meta[key] = value;
             DesktopCareerFiles.WriteMeta(building, meta);
+
+            await new PlayerScoringPass().RunAsync(building,
+                new Progress<ScoringProgress>(p => Stage(p.Stage.ToLowerInvariant())), cancellationToken);
+            await new EligibilityPass().RunAsync(building,
+                new Progress<EligibilityProgress>(p => Stage(p.Stage.ToLowerInvariant())), cancellationToken);
+            await new JoinLikelihoodPass().RunAsync(building,
+                new Progress<JoinLikelihoodProgress>(p => Stage(p.Stage.ToLowerInvariant())), cancellationToken);
+
+            if (slot.CarrySeasons && File.Exists(slot.Path))
+            {
+                Stage("carrying the earlier seasons");
+                // The carry drops the percentile table: the earlier file's closed seasons' ranks are staged first,
+                // for the ranking below to keep.
+                SeasonRankCarry.Stage(slot.Path, building, cancellationToken);
+                SeasonHistory.CarryIntoBuild(slot.Path, building, FmSeason.Label(header.GameDate),
+                    cancellationToken: cancellationToken);
+            }
+
+            Stage("ranking the season's stats");
+            new SeasonStatDerivedPass().Apply(building, cancellationToken: cancellationToken);
 
             // The slot's file is let go before the whole build takes its place.
             Stage("opening the database");
