@@ -148,7 +148,7 @@ public sealed class PlayerRow
     public int? FaceDetail { get; set; }
     public int? HairColourGroup { get; set; }
     public int? PersonFlags { get; set; }
-    public bool? IsNewgen { get; set; }
+    public bool IsNewgen { get; set; }
     public int HolderOrdinal { get; set; }
 
     // Position-group scores and best roles.

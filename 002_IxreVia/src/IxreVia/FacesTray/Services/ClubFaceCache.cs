@@ -45,7 +45,7 @@ public sealed class ClubFaceCache
             {
                 var priority = _database.ReadSquadPlayers()
                     .Select(squad => squad.Player)
-                    .Where(player => player.IsNewgen == true)
+                    .Where(player => player.IsNewgen)
                     .DistinctBy(player => player.UniqueId)
                     .ToList();
 
