@@ -1,3 +1,4 @@
+using FMPlugin.Contracts;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
 using PlayerRowContract = IxreVia.Contracts.PlayerRow;
