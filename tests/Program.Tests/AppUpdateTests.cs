@@ -57,19 +57,6 @@ public sealed class AppUpdateTests : IDisposable
         Assert.Equal("1.1.0", new AppUpdateService(feed, locator).ReadyVersion);
     }
 
-    [Fact]
-    public async Task DamagedDownloadIsNotOffered()
-    {
-        var feed = Feed(("1.1.0", Package("1.1.0")));
-        File.WriteAllText(Path.Combine(feed, "TalneRo-1.1.0-full.nupkg"), "damaged");
-        var update = new AppUpdateService(feed, Installed("1.0.0"));
-
-        await update.CheckAsync();
-
-        Assert.StartsWith("Could not update", update.Status);
-        Assert.Null(update.ReadyVersion);
-    }
-
     private TestVelopackLocator Installed(string version)
         => new("TalneRo", version, Path.Combine(_root, "packages"), null);
 

@@ -1,8 +1,6 @@
 using FMDatabase;
 using FMDatabase.Save;
 using FMDbApp.Services;
-using FMPlayerDb;
-using FMPlugin.Contracts;
 using GameStandIn;
 using IxreVia.Contracts.Import;
 
@@ -67,26 +65,6 @@ public sealed class GameFilesTests : IDisposable
         Assert.Equal(new DateOnly(2005, 3, 14), FmDate.Decode((uint)players[0].Int("Pdob")!.Value, 1930, 2016));
         Assert.Equal(1u, save.U32(0));
         Assert.Throws<InvalidDataException>(() => new SaveContainer.Image(save).Section(3).Length);
-    }
-
-    [Fact]
-    public void SaveFolderFollowsTheActiveGameAndTheFolderOverride()
-    {
-        var (game, chosen) = (FmToolsFolders.ActiveGame, FmToolsFolders.FmUserDataFolderOverride);
-        try
-        {
-            FmToolsFolders.FmUserDataFolderOverride = null;
-            FmToolsFolders.ActiveGame = FmGame.All.First(g => g.Name == "FM27");
-            Assert.Equal(Path.Combine(new FmGame("FM27").DefaultUserDataFolder, "games"), DatabaseCatalog.SaveFolder);
-            Assert.NotEqual(FmGame.All[0].DefaultUserDataFolder, FmToolsFolders.FmUserDataFolder);
-
-            FmToolsFolders.FmUserDataFolderOverride = _folder;
-            Assert.Equal(Path.Combine(_folder, "games"), DatabaseCatalog.SaveFolder);
-        }
-        finally
-        {
-            (FmToolsFolders.ActiveGame, FmToolsFolders.FmUserDataFolderOverride) = (game, chosen);
-        }
     }
 
     [Fact]

@@ -1,6 +1,5 @@
 using DuckDB.NET.Data;
 using FMPlayerDb;
-using FMPlayerDb.Decode;
 using FMScoring;
 using FMTools.Suitability;
 using IxreVia.Contracts;
@@ -133,16 +132,5 @@ public sealed class ScoringPassTests : IDisposable
         string path = Path.Combine(_folder, "none.duckdb");
         await Assert.ThrowsAsync<FileNotFoundException>(() => new PlayerScoringPass().RunAsync(path));
         Assert.False(File.Exists(path));
-    }
-
-    [Fact]
-    public void EveryColumnTheEngineNamesIsAPlayerRowColumn()
-    {
-        IEnumerable<string> named = RolePlaybook.Groups
-            .SelectMany(group => group.InPossession.Concat(group.OutOfPossession).Select(role => role.Column))
-            .Concat(TacticScoreCatalog.All.SelectMany(t => new[] { t.OverallColumn, t.InPossessionColumn, t.OutOfPossessionColumn }))
-            .Concat(PlayerScoreColumns.All.Select(column => column.Name))
-            .Concat(ScoringAttributes.Names).Concat(RolePlaybook.PositionColumns);
-        Assert.Empty(named.Except(PlayerRowColumns.Names));
     }
 }

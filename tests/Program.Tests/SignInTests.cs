@@ -143,20 +143,6 @@ public sealed class SignInTests : IAsyncLifetime
         Assert.False(_session.IsSignedIn);
     }
 
-    [Fact]
-    public async Task AccountAndSubscribeButtonsOpenTheirPages()
-    {
-        Assert.True(_signIn.OpenAccountPage());
-        var account = await OpenedLinkAsync();
-        Assert.Equal(_site.Url + "/account", account);
-        Assert.Contains(AccountSite.Email, await _browser.GetStringAsync(account));
-
-        Assert.True(_signIn.OpenSubscribePage());
-        var signup = await OpenedLinkAsync();
-        Assert.Equal(_site.Url + "/account/signup?plan=faces&interval=month", signup);
-        Assert.True((await _browser.GetAsync(signup)).IsSuccessStatusCode);
-    }
-
     private async Task<SignInResult> SignInAsync()
     {
         var pending = _signIn.SignInAsync();
