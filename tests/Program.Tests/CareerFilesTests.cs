@@ -86,7 +86,7 @@ public sealed class CareerFilesTests : IDisposable
             await FacesTests.SignInAsync(site.Url, backroom);
 
             faces.Refresh();
-            await Task.Delay(2000);
+            await Until(() => !faces.IsRunning);
             Assert.Equal(0, store.TotalBytes);
 
             site.Accounts.GrantFaces(AccountSite.Email, DateTimeOffset.UtcNow.AddDays(30));

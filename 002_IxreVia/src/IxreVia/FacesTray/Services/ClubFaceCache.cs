@@ -25,6 +25,9 @@ public sealed class ClubFaceCache
         _careers = careers;
     }
 
+    /// <summary>Whether a refresh is running.</summary>
+    internal bool IsRunning => Volatile.Read(ref _running) == 1;
+
     /// <summary>
     /// Gives the squads' generated players priority in the cache, drops the copies held for other
     /// holders and, when faces are kept offline, fetches the squads' portraits ahead of time.
