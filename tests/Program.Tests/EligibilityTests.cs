@@ -39,18 +39,21 @@ public sealed class EligibilityTests : IDisposable
         var club = ManagedClub.From(new ManagedClubSummary(100, "Boss", "Our Club", 6000, false, null, 25, 1, 0));
         DuckBuild.WriteMeta(connection, new Dictionary<string, string>(ManagedClubResolver.ToMeta(club)) { ["SaveGameDate"] = gameDate });
 
-        foreach (var (id, set) in new[]
+        foreach (var (id, nation, born, reputation, expiry, retiring, joined) in new (int, int, int, int, string?, int?, string?)[]
         {
-            (1, "NationId = 1, ClubId = 200, BirthYear = 1995, CurrentReputation = 5000"),
-            (2, "NationId = 3, ClubId = 200, BirthYear = 1998, CurrentReputation = 1000, ContractExpiryDate = '2027-06-30'"),
-            (3, "NationId = 1, ClubId = 200, BirthYear = 1990, CurrentReputation = 1000, IsRetiring = 1"),
-            (4, "NationId = 1, ClubId = 200, BirthYear = 1996, CurrentReputation = 1000, ContractJoinedDate = '2026-09-01'"),
-            (5, "NationId = 2, ClubId = 200, BirthYear = 1996, CurrentReputation = 1000"),
-            (6, "NationId = 3, ClubId = 200, BirthYear = 2010, CurrentReputation = 1000"),
+            (1, 1, 1995, 5000, null, null, null),
+            (2, 3, 1998, 1000, "2027-06-30", null, null),
+            (3, 1, 1990, 1000, null, 1, null),
+            (4, 1, 1996, 1000, null, null, "2026-09-01"),
+            (5, 2, 1996, 1000, null, null, null),
+            (6, 3, 2010, 1000, null, null, null),
         })
         {
             DuckBuild.Execute(connection, PlayerQueryTests.InsertBlankPlayer, ("id", id));
-            DuckBuild.Execute(connection, $"UPDATE players SET {set} WHERE UniqueId = $id;", ("id", id));
+            DuckBuild.Execute(connection, "UPDATE players SET NationId = $nation, ClubId = $club, BirthYear = $born, CurrentReputation = $reputation,"
+                + " ContractExpiryDate = $expiry, IsRetiring = $retiring, ContractJoinedDate = $joined WHERE UniqueId = $id;",
+                ("id", id), ("nation", nation), ("club", 200), ("born", born), ("reputation", reputation),
+                ("expiry", expiry), ("retiring", retiring), ("joined", joined));
         }
         return path;
     }
@@ -95,7 +98,7 @@ public sealed class EligibilityTests : IDisposable
     {
         var path = Career("2026-08-01");
         using (var connection = DuckBuild.Open(path))
-            DuckBuild.Execute(connection, $"DELETE FROM meta WHERE Key = '{ManagedClubResolver.IdKey}';");
+            DuckBuild.Execute(connection, "DELETE FROM meta WHERE Key = $key;", ("key", ManagedClubResolver.IdKey));
 
         var eligibility = await new EligibilityPass().RunAsync(path);
         var join = await new JoinLikelihoodPass().RunAsync(path);
