@@ -27,8 +27,8 @@ public static class DatabaseWriter
 
         Compressed(version.PeopleDb, People(game));
         Compressed(version.ClientDb, new SectionWriter()
-            .Section(1, Table(game.Players.Select(p => p.FirstName).Concat((game.Staff ?? []).Select(s => s.FirstName)).Select((name, i) => Row(("Naid", i + 1), ("Natx", name)))))
-            .Section(2, Table(game.Players.Select(p => p.Surname).Concat((game.Staff ?? []).Select(s => s.Surname)).Select((name, i) => Row(("Naid", i + 1), ("Natx", name)))))
+            .Section(1, Table(game.Names(first: true).Select((name, i) => Row(("Naid", i + 1), ("Natx", name)))))
+            .Section(2, Table(game.Names(first: false).Select((name, i) => Row(("Naid", i + 1), ("Natx", name)))))
             .Section(4, Table((game.Competitions ?? []).Select((c, i) => Row(("Coid", c.Id), ("Cord", i + 1), ("Ccod", $"C{c.Id}"), ("Crep", 100), ("Ctie", 1), ("Cnat", c.NationId)))))
             .Section(5, Table(game.Clubs.Select(c => Row(("Cuid", c.Id), ("Cnam", c.Name), ("Csna", c.Name), ("Cnat", c.NationId)))))
             .Section(7, Table((game.Currencies ?? []).Select(c => Row(("Cuid", c.Id), ("Cnam", c.Name), ("Cuni", c.Name), ("Csym", c.Symbol), ("Cexr", (long)Math.Round(c.RatePerGbp * 1e6))))))
@@ -74,11 +74,9 @@ public static class DatabaseWriter
             foreach (short rep in (short[])[20, 18, 10, (short)p.CurrentAbility, (short)p.PotentialAbility]) body.Write(rep);
             body.Write(new byte[16]);
             body.Write(p.ClubId);
-            body.Write((byte)(p.Position == "GK" ? 20 : 1));
-            body.Write((byte)0);
-            foreach (string slot in PersonRecord.PositionSlots) body.Write((byte)(slot == p.Position ? 20 : 1));
+            body.Write(p.PositionRatings());
             var technical = new byte[196];
-            Array.Fill(technical, (byte)Math.Clamp(p.CurrentAbility / 10, 1, 20), 0, 54);
+            foreach (var (offset, name) in PersonRecord.AttributeOffsets) technical[offset] = (byte)p.Attribute(name);
             BitConverter.TryWriteBytes(technical.AsSpan(82), (ushort)180);
             BitConverter.TryWriteBytes(technical.AsSpan(175), p.WageGbpPerWeek);
             BitConverter.TryWriteBytes(technical.AsSpan(183), SaveWriter.Date(new DateOnly(game.Date.Year - 1, 7, 1)));
@@ -89,9 +87,8 @@ public static class DatabaseWriter
             body.Write(new byte[5]);
             body.Write((byte)1);
             body.Write(1UL << (int)(p.Id % 16));
-            long b = records + SaveWriter.NameAndBio(body, first == 0 ? uint.MaxValue : (uint)first, $"{p.FirstName} {p.Surname}".Trim(), p.DateOfBirth, p.NationId);
-            body.Write((byte)(p.SecondNationId == 0 ? 0 : 1));
-            if (p.SecondNationId != 0) body.Write([8, 9, 0, 50, .. BitConverter.GetBytes(p.SecondNationId), 1, 0, 0, 0, 0]);
+            uint nameId = first == 0 ? uint.MaxValue : (uint)first;
+            long b = records + SaveWriter.NameAndBio(body, (nameId, nameId), $"{p.FirstName} {p.Surname}".Trim(), p.DateOfBirth, p.NationId, p.SecondNationId);
             index.Write(p.Id);
             index.Write((byte)(isPlayer ? 1 : 0));
             index.Write((uint)t);

@@ -1,4 +1,6 @@
 // Stand-in for the game: the short description of a career it writes saves of, and of the database version it ships.
+using FMDatabase;
+
 namespace GameStandIn;
 
 /// <summary>
@@ -29,14 +31,39 @@ public sealed record GameDescription(
         [new(7, "Nefr", 0, 8)],
         [new(1, "Pound Sterling", "£", 1.0), new(2, "Euro", "€", 1.17)],
         [new(2_002_000_010, "Kit", "Moss", 99, new DateOnly(2009, 5, 1), 60, 150, 7, 300, "DC")]);
+
+    /// <summary>
+    /// The first names (or surnames) the database ships, the lists the game names its people from: the players', the
+    /// staff's and the newgens'. A name's id is its place in the list, from 1.
+    /// </summary>
+    public List<string> Names(bool first) =>
+        [.. Players.Select(p => first ? p.FirstName : p.Surname), .. (Staff ?? []).Select(s => first ? s.FirstName : s.Surname),
+         .. (Newgens ?? []).Select(p => first ? p.FirstName : p.Surname)];
+
+    /// <summary>The id of a name's first place in <see cref="Names"/>, or 0 when the lists lack it.</summary>
+    public uint NameId(string name, bool first) => (uint)(Names(first).IndexOf(name) + 1);
 }
 
 public sealed record StandInClub(uint Id, string Name, int NationId = 0, uint DivisionId = 0);
 
-/// <summary>A player; Position is the one he is rated 20 at ("GK", "DC", "ST"…); a second nation of 0 is none.</summary>
+/// <summary>
+/// A player; Position is the one he is rated 20 at ("GK", "DC", "ST"…, 1 elsewhere); a second nation of 0 is none.
+/// Attributes gives attributes by their players column ("Finishing"), 1–20, and one it leaves out is the current
+/// ability ÷ 10.
+/// </summary>
 public sealed record StandInPlayer(
     uint Id, string FirstName, string Surname, uint ClubId, DateOnly DateOfBirth, int CurrentAbility, int PotentialAbility,
-    int NationId = 0, int WageGbpPerWeek = 0, string Position = "MC", int SecondNationId = 0);
+    int NationId = 0, int WageGbpPerWeek = 0, string Position = "MC", int SecondNationId = 0,
+    IReadOnlyDictionary<string, int>? Attributes = null)
+{
+    /// <summary>The attribute a players column names, 1–20.</summary>
+    public int Attribute(string name) =>
+        Attributes is not null && Attributes.TryGetValue(name, out int value) ? value : Math.Clamp(CurrentAbility / 10, 1, 20);
+
+    /// <summary>The 15 position ratings as his records hold them: goalkeeper, unused (0), then <see cref="PersonRecord.PositionSlots"/>.</summary>
+    public byte[] PositionRatings() =>
+        [(byte)(Position == "GK" ? 20 : 1), 0, .. PersonRecord.PositionSlots.Select(slot => (byte)(slot == Position ? 20 : 1))];
+}
 
 /// <summary>A staff member; a club of 0 is none (no contract), Job a contract's job code; one may hold the player reports.</summary>
 public sealed record StandInStaff(
@@ -55,11 +82,20 @@ public sealed record StandInCurrency(int Id, string Name, string Symbol, double 
 /// <summary>How a career goes on between two saves.</summary>
 public static class CareerProgress
 {
-    /// <summary>The same career five days on: its first player five points better, and one more newgen at the human's club.</summary>
+    /// <summary>
+    /// The same career five days on: its first player five points better and every attribute of his one higher, and one
+    /// more newgen at the human's club, named from the database's lists (the last player's first name, the first's surname)
+    /// and of the first player's nation.
+    /// </summary>
     public static GameDescription Later(this GameDescription game) => game with
     {
         Date = game.Date.AddDays(5),
-        Players = [game.Players[0] with { CurrentAbility = game.Players[0].CurrentAbility + 5 }, .. game.Players.Skip(1)],
-        Newgens = [.. game.Newgens ?? [], new(2_002_000_011, "Joe", "Lark", game.ManagerClubId, game.Date.AddYears(-16), 55, 140, 7, 250, "MC")],
+        Players = [game.Players[0] with
+        {
+            CurrentAbility = game.Players[0].CurrentAbility + 5,
+            Attributes = PersonRecord.AttributeOffsets.Values.ToDictionary(name => name, name => Math.Min(20, game.Players[0].Attribute(name) + 1)),
+        }, .. game.Players.Skip(1)],
+        Newgens = [.. game.Newgens ?? [], new(2_002_000_011, game.Players[^1].FirstName, game.Players[0].Surname, game.ManagerClubId,
+            game.Date.AddYears(-16), 55, 140, game.Players[0].NationId, 250, "MC")],
     };
 }

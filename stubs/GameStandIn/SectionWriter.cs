@@ -20,9 +20,12 @@ public sealed class SectionWriter
         return this;
     }
 
+    /// <summary>The body's length so far: where the next section's header starts.</summary>
+    public long Length => _body.Length;
+
     public byte[] ToArray() => _body.ToArray();
 
-    /// <summary>A table payload; each value is a long (8 bytes) or a string (UTF-8).</summary>
+    /// <summary>A table payload; each value is a long (8 bytes), a string (UTF-8) or bytes as they are.</summary>
     public static byte[] Table(IEnumerable<IReadOnlyList<(string Tag, object Value)>> rows)
     {
         var table = new MemoryStream();
@@ -35,7 +38,12 @@ public sealed class SectionWriter
             foreach (var (tag, value) in row)
             {
                 writer.Write(Encoding.ASCII.GetBytes(tag));
-                byte[] bytes = value is string text ? Encoding.UTF8.GetBytes(text) : BitConverter.GetBytes(Convert.ToInt64(value));
+                byte[] bytes = value switch
+                {
+                    string text => Encoding.UTF8.GetBytes(text),
+                    byte[] raw => raw,
+                    _ => BitConverter.GetBytes(Convert.ToInt64(value)),
+                };
                 writer.Write((uint)bytes.Length);
                 writer.Write(bytes);
             }

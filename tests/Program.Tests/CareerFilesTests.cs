@@ -47,14 +47,18 @@ public sealed class CareerFilesTests : IDisposable
         string path = _database.DatabasePath;
         Assert.EndsWith($"2600_{_game.CareerId}.duckdb", path);
         Assert.True(_database.Read(query => query.HasComputedColumns()));
-        Assert.Equal(120, _database.Read(query => query.FindById(1001))!.CurrentAbility);
+        var tom = _database.Read(query => query.FindById(1001))!;
+        Assert.Equal((120, "Striker", "Goalkeeper"), (tom.CurrentAbility, tom.BestPosition, _database.Read(query => query.FindById(1002))!.BestPosition));
 
         var later = _game.Later();
         SaveWriter.Write(Path.Combine(_root, "user"), later);
         _careers.Restart();
         await ReadyAt(later.Date);
-        Assert.Equal(125, _database.Read(query => query.FindById(1001))!.CurrentAbility);
-        Assert.NotNull(_database.Read(query => query.FindById(2_002_000_011)));
+        var improved = _database.Read(query => query.FindById(1001))!;
+        Assert.Equal(125, improved.CurrentAbility);
+        Assert.True(improved.ScoreST > tom.ScoreST, $"{improved.ScoreST} after {tom.ScoreST}");
+        var newgen = _database.Read(query => query.FindById(2_002_000_011))!;
+        Assert.Equal(("Sam Reed", "2009-08-01"), (newgen.Name, newgen.DateOfBirth));
         DateTime built = File.GetLastWriteTimeUtc(path);
 
         // An earlier save of the same career adds nothing: the database is only opened.

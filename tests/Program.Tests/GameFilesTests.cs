@@ -66,7 +66,7 @@ public sealed class GameFilesTests : IDisposable
         Assert.Equal(["Reed", "Hale", "Moss"], players.Select(row => row.Text("Psna")));
         Assert.Equal(new DateOnly(2005, 3, 14), FmDate.Decode((uint)players[0].Int("Pdob")!.Value, 1930, 2016));
         Assert.Equal(1u, save.U32(0));
-        Assert.Throws<InvalidDataException>(() => new SaveContainer.Image(save).Section(3).Length);
+        Assert.Throws<InvalidDataException>(() => new SaveContainer.Image(save).Section(4).Length);
     }
 
     [Fact]
