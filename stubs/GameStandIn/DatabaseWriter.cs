@@ -29,7 +29,7 @@ public static class DatabaseWriter
         Compressed(version.ClientDb, new SectionWriter()
             .Section(1, Table(game.Names(first: true).Select((name, i) => Row(("Naid", i + 1), ("Natx", name)))))
             .Section(2, Table(game.Names(first: false).Select((name, i) => Row(("Naid", i + 1), ("Natx", name)))))
-            .Section(4, Table((game.Competitions ?? []).Select((c, i) => Row(("Coid", c.Id), ("Cord", i + 1), ("Ccod", $"C{c.Id}"), ("Crep", 100), ("Ctie", 1), ("Cnat", c.NationId)))))
+            .Section(4, Table((game.Competitions ?? []).Select((c, i) => Row(("Coid", c.Id), ("Cord", i + 1), ("Ccod", $"C{c.Id}"), ("Crep", c.Reputation), ("Ctie", 1), ("Cnat", c.NationId)))))
             .Section(5, Table(game.Clubs.Select(c => Row(("Cuid", c.Id), ("Cnam", c.Name), ("Csna", c.Name), ("Cnat", c.NationId)))))
             .Section(7, Table((game.Currencies ?? []).Select(c => Row(("Cuid", c.Id), ("Cnam", c.Name), ("Cuni", c.Name), ("Csym", c.Symbol), ("Cexr", (long)Math.Round(c.RatePerGbp * 1e6))))))
             .Section(11, Table([.. (game.Rules ?? []).Select(r => Row((r.List, r.OwnerNationId), ("Nidx", r.Index), ("Nnat", r.NationId))),
@@ -40,12 +40,12 @@ public static class DatabaseWriter
             .Section(2, Table((game.Competitions ?? []).Select(c => Row(("Coid", c.Id), ("Cnam", c.Name), ("Csna", c.Name)))))
             .ToArray());
         Compressed(version.ServerDb!, new SectionWriter()
-            .Section(1, Table(game.Clubs.Select(c => Row(("Cuid", c.Id), ("Crep", 5000), ("Cbal", 1_000_000)))))
+            .Section(1, Table(game.Clubs.Select(c => Row(("Cuid", c.Id), ("Crep", c.Reputation ?? 5000), ("Cbal", c.BalanceGbp ?? 1_000_000)))))
             .Section(12, Table(nations.Select((n, i) => Row(("Nfrp", n.Id), ("Npts", 1_500_000 - i * 100_000)))))
             .ToArray());
         File.WriteAllBytes(version.PlHistDt!, new SectionWriter()
             .Section(1, Table(game.Players.Select(p => Row(("Puid", p.Id), ("Seas", season), ("Cuid", p.ClubId),
-                ("Coid", game.Clubs.FirstOrDefault(c => c.Id == p.ClubId)?.DivisionId ?? 0), ("Papp", 30)))))
+                ("Coid", game.Clubs.FirstOrDefault(c => c.Id == p.ClubId)?.DivisionId ?? 0), ("Papp", p.LastSeasonAppearances)))))
             .Section(2, Table(game.Clubs.Where(c => c.DivisionId != 0).Select(c => Row(("Cuid", c.Id), ("Coid", c.DivisionId), ("Seas", season)))))
             .ToArray());
         File.WriteAllBytes(rankings, new SectionWriter()

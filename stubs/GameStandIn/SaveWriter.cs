@@ -55,9 +55,10 @@ public static class SaveWriter
     /// <summary>
     /// Section 1 the clubs (team code = 7000 + id), 3 the person records (<see cref="People"/>), 2 the players in play (the
     /// shipped ones, then the newgens: reputations, club, the position and attribute bytes of his records and where his
-    /// record in section 3 starts), 5 their contracts, 6 the managed club's squad, 8 the league history, 9 the
-    /// transfers, 10 a trophy, 11 a player's season stats, 12 the clubs' state, 13 the divisions, 14 an appearance, 20
-    /// who holds the player reports and 22 the mark that section 2 is the full named index (the stand-in's saves hold
+    /// record in section 3 starts), 5 their contracts, 6 the managed club's squad, 8 the league history (a list per club,
+    /// numbered as the rows first name it; the club's place in its division's club list, the competition's ordinal), 9
+    /// the transfers, 10 a trophy, 11 the season's stat lines, 12 the clubs' state, 13 the divisions, 14 an appearance,
+    /// 20 who holds the player reports and 22 the mark that section 2 is the full named index (the stand-in's saves hold
     /// every player in play). Section 3 comes before section 2 so that each player's record start is known when his row
     /// is written.
     /// </summary>
@@ -65,34 +66,48 @@ public static class SaveWriter
     {
         var players = game.Players.Concat(game.Newgens ?? []).ToList();
         var staff = game.Staff ?? [];
+        var competitions = (game.Competitions ?? []).Select(c => c.Id).ToList();
         var writer = new SectionWriter().Section(1, SectionWriter.Table(game.Clubs.Select(club => Row(("Cuid", club.Id), ("Cnam", club.Name), ("Ctcd", 7000 + club.Id)))));
         long records = writer.Length + 8;
         var (people, starts) = People(game, players, staff);
         writer.Section(3, people)
             .Section(2, SectionWriter.Table(players.Select((player, i) => Row(("Puid", player.Id), ("Pfna", player.FirstName),
                 ("Psna", player.Surname), ("Pdob", Date(player.DateOfBirth)), ("Pclb", player.ClubId), ("Pcab", player.CurrentAbility),
-                ("Ppab", player.PotentialAbility), ("Phrp", 6000), ("Pcrp", 5500), ("Pwrp", 4000), ("Ppos", player.PositionRatings()), ("Prec", records + starts[i]),
+                ("Ppab", player.PotentialAbility), ("Phrp", player.HomeReputation), ("Pcrp", player.CurrentReputation),
+                ("Pwrp", player.WorldReputation), ("Ppos", player.PositionRatings()), ("Prec", records + starts[i]),
                 ("Patt", Enumerable.Range(0, 54).Select(offset => (byte)(5 * player.Attribute(PersonRecord.AttributeOffsets[offset]))).ToArray())))))
             .Section(20, SectionWriter.Table(Enumerable.Range(0, staff.Count).Where(i => staff[i].HoldsPlayerReports)
                 .Select(i => Row(("Rrsp", 162), ("Rrow", players.Count + i + 1)))));
+        var lines = game.StatLines ?? [.. players.Where(p => p.ClubId == game.ManagerClubId).Take(1).Select(p => new StandInStatLine(p.Id, 3, 270, 2, 1))];
+        var transfers = game.Transfers ?? [.. game.Clubs.Where(c => c.Id != game.ManagerClubId).Take(1)
+            .Select(c => new StandInTransfer(game.Date.AddDays(-20), c.Id, game.ManagerClubId, 1_000_000))];
+        var seasons = game.LeagueRows ?? [.. (game.Competitions ?? []).Take(1).SelectMany(c => game.Clubs.Where(club => club.DivisionId == c.Id).Take(1))
+            .Select(club => new StandInLeagueRow(club.Id, game.Date.Year, 1))];
+        int PersonRow(uint playerId) => players.FindIndex(p => p.Id == playerId) + 1;
+        List<uint> teams = [.. seasons.Select(row => row.ClubId).Distinct()];
         IEnumerable<int> ManagedPlayer() => Enumerable.Range(0, players.Count).Where(i => players[i].ClubId == game.ManagerClubId).Take(1);
         return writer
             .Section(5, SectionWriter.Table(players.Select((player, i) =>
                 Row(("Arow", i + 1), ("Aimp", 3), ("Awag", player.WageGbpPerWeek), ("Aexp", Date(new DateOnly(game.Date.Year + 3, 6, 30)))))))
             .Section(6, SectionWriter.Table([Row(("Stcd", 7000 + game.ManagerClubId), ("Sord", 0), ("Sbkt", "first"), ("Snam", "First Team"),
                 ("Splr", string.Join(',', players.Where(p => p.ClubId == game.ManagerClubId).Select(p => p.Id))))]))
-            .Section(8, SectionWriter.Table([Row(("Lfcy", game.Date.Year)), .. (game.Competitions ?? []).Take(1).Select(c => Row(
-                ("Llst", 0), ("Lslt", 0), ("Lcmp", 1), ("Lend", game.Date.Year), ("Lpos", 1), ("Ltms", game.Clubs.Count), ("Lply", 38), ("Lpts", 80)))]))
-            .Section(9, SectionWriter.Table(game.Players.Where(p => p.ClubId == game.ManagerClubId).Take(1).Select(p => Row(("Xdat", Date(game.Date.AddDays(-20))),
-                ("Xfrm", 7000 + game.Clubs.First(c => c.Id != game.ManagerClubId).Id), ("Xtot", 7000 + game.ManagerClubId), ("Xfee", 1_000_000), ("Xprm", 1), ("Xknd", 0)))))
+            .Section(8, SectionWriter.Table([Row(("Lfcy", game.Date.Year)), .. seasons.Select(row =>
+            {
+                var club = game.Clubs.First(c => c.Id == row.ClubId);
+                var division = game.Clubs.Where(c => c.DivisionId == club.DivisionId).ToList();
+                return Row(("Llst", teams.IndexOf(club.Id)), ("Lslt", division.IndexOf(club)), ("Lcmp", competitions.IndexOf(club.DivisionId) + 1),
+                    ("Lend", row.EndYear), ("Lpos", row.Position), ("Ltms", division.Count), ("Lply", row.Played), ("Lpts", row.Points));
+            })]))
+            .Section(9, SectionWriter.Table(transfers.Select(t => Row(("Xdat", Date(t.Date)), ("Xfrm", 7000 + t.FromClubId), ("Xtot", 7000 + t.ToClubId),
+                ("Xfee", t.FeeGbp), ("Xprm", 1), ("Xknd", 0)))))
             .Section(10, SectionWriter.Table((game.Competitions ?? []).Take(1).Select(c =>
                 Row(("Wcmp", c.Id), ("Wclb", game.ManagerClubId), ("Wdat", Date(game.Date.AddDays(-70))), ("Wgrp", 0), ("Widx", 0)))))
-            .Section(11, SectionWriter.Table(ManagedPlayer().Select(i =>
-                Row(("Srow", i + 1), ("Stcd", 7000 + game.ManagerClubId), ("Sapp", 3), ("Smin", 270), ("Sgls", 2), ("Sast", 1)))))
-            .Section(12, SectionWriter.Table(game.Clubs.Select(club => Row(("Cuid", club.Id), ("Crep", 6000), ("Cbal", 2_000_000)))))
+            .Section(11, SectionWriter.Table(lines.Select(line => Row(("Srow", PersonRow(line.PlayerId)), ("Stcd", 7000 + players[PersonRow(line.PlayerId) - 1].ClubId),
+                ("Sapp", line.Appearances), ("Smin", line.Minutes), ("Sgls", line.Goals), ("Sast", line.Assists)))))
+            .Section(12, SectionWriter.Table(game.Clubs.Select(club => Row(("Cuid", club.Id), ("Crep", club.Reputation ?? 6000), ("Cbal", club.BalanceGbp ?? 2_000_000)))))
             .Section(14, SectionWriter.Table(ManagedPlayer().Select(i =>
                 Row(("Arow", i + 1), ("Atcd", 7000 + game.ManagerClubId), ("Adat", Date(game.Date.AddDays(-7))), ("Akin", 0), ("Amin", 90), ("Aavl", 90)))))
-            .Section(13, SectionWriter.Table((game.Competitions ?? []).Take(1).Select(c =>
+            .Section(13, SectionWriter.Table((game.Competitions ?? []).Select(c =>
                 Row(("Dcmp", c.Id), ("Dclb", string.Join(',', game.Clubs.Where(club => club.DivisionId == c.Id).Select(club => club.Id)))))))
             .Section(22, SectionWriter.Table([Row(("Ifll", 1))]))
             .ToArray();
@@ -160,10 +175,14 @@ public static class SaveWriter
         }
         else
         {
-            foreach (ushort field in (ushort[])[5000, 4000, 3000, 120]) body.Write(field);
-            body.Write((short)140);
+            foreach (int field in (int[])[staff.HomeReputation, staff.CurrentReputation, staff.WorldReputation, staff.CurrentAbility]) body.Write((ushort)field);
+            body.Write((short)staff.PotentialAbility);
             body.Write([0, 3, 5, 0, 0, 0, 0, 0, 0, 12]);
-            body.Write(Enumerable.Repeat((byte)70, 52).ToArray());
+            var attributes = Enumerable.Repeat((byte)70, 52).ToArray();
+            foreach (var (column, offset, _) in SaveStaffReader.Named)
+                if (staff.Attributes?.TryGetValue(column, out int value) == true)
+                    attributes[offset - SaveStaffReader.FirstOffset] = (byte)(SaveStaffReader.IsFineScale(offset) ? 5 * value : value);
+            body.Write(attributes);
         }
 
         var store = new byte[36];

@@ -18,7 +18,13 @@ public sealed class ShippedDatabaseTests : IDisposable
     public void StandInDatabaseVersionDecodesToTheRowsItWasMadeFrom()
     {
         var stages = new List<string>();
-        var version = DatabaseWriter.Write(Path.Combine(_folder, "install"), GameDescription.Sample);
+        var game = GameDescription.Sample;
+        var version = DatabaseWriter.Write(Path.Combine(_folder, "install"), game with
+        {
+            Clubs = [game.Clubs[0] with { Reputation = 7200, BalanceGbp = 3_500_000 }, game.Clubs[1]],
+            Players = [game.Players[0] with { LastSeasonAppearances = 12 }, game.Players[1]],
+            Competitions = [game.Competitions![0] with { Reputation = 6500 }],
+        });
 
         var decoded = new ShippedDatabaseDecoder(p => stages.Add(p.Stage)).Decode(version, Cache);
 
@@ -33,15 +39,18 @@ public sealed class ShippedDatabaseTests : IDisposable
             .Select(c => players.Column(c).GetInt(tom))];
         Assert.Equal([120, 160, 2500, 20, 12, 1000, 10, 180], numbers);
         Assert.Equal(2, decoded.Layer["clubs"].Rows);
-        Assert.Equal(500, decoded.Layer["club_state"].Column("DivisionId").GetInt(0));
-        Assert.Equal("Northland Premier", decoded.Layer["competitions"].Column("Name").GetText(0));
+        var clubs = decoded.Layer["club_state"];
+        Assert.Equal([500, 7200, 3_500_000, 5000], new long?[] { clubs.Column("DivisionId").GetInt(0), clubs.Column("Reputation").GetInt(0),
+            clubs.Column("BalanceGbp").GetInt(0), clubs.Column("Reputation").GetInt(1) });
+        Assert.Equal(("Northland Premier", 6500L), (decoded.Layer["competitions"].Column("Name").GetText(0), decoded.Layer["competitions"].Column("Reputation").GetInt(0)));
         var nations = decoded.Layer["nations"];
         Assert.Equal(2, nations.Rows);
         Assert.Equal(1, nations.Column("WorldRank").GetInt(0));
         Assert.Equal("Nefr", decoded.Layer["nation_foreign_rule"].Column("List").GetText(0));
         Assert.Equal(8, decoded.Layer["player_second_nation"].Column("NationId").GetInt(0));
         Assert.Equal(1.17, decoded.Layer["currencies"].Column("RatePerGbp").GetReal(1));
-        Assert.Equal(2, decoded.Layer["player_league_seasons"].Rows);
+        var seasons = decoded.Layer["player_league_seasons"];
+        Assert.Equal([1001, 12, 1002, 30], Enumerable.Range(0, 2).SelectMany(r => new[] { seasons.Column("UniqueId").GetInt(r), seasons.Column("Appearances").GetInt(r) }));
         Assert.Equal("configured", decoded.Layer["permit_rule_blocks"].Column("State").GetText(0));
     }
 
