@@ -47,7 +47,8 @@ public sealed class CareerFilesTests : IDisposable
         string path = _database.DatabasePath;
         Assert.EndsWith($"2600_{_game.CareerId}.duckdb", path);
         Assert.True(_database.Read(query => query.HasComputedColumns()));
-        Assert.Equal(120, _database.Read(query => query.FindById(1001))!.CurrentAbility);
+        var tom = _database.Read(query => query.FindById(1001))!;
+        Assert.Equal((120, "Striker", "Goalkeeper"), (tom.CurrentAbility, tom.BestPosition, _database.Read(query => query.FindById(1002))!.BestPosition));
         // The passes ran on the save's meta: every player has a verdict and a band.
         Assert.Equal("True", EligibilityTests.Read(path, "SELECT bool_and(WorkPermitStatus IS NOT NULL AND JoinLikelihoodBand IS NOT NULL) FROM players;"));
 
@@ -55,8 +56,11 @@ public sealed class CareerFilesTests : IDisposable
         SaveWriter.Write(Path.Combine(_root, "user"), later);
         _careers.Restart();
         await ReadyAt(later.Date);
-        Assert.Equal(125, _database.Read(query => query.FindById(1001))!.CurrentAbility);
-        Assert.NotNull(_database.Read(query => query.FindById(2_002_000_011)));
+        var improved = _database.Read(query => query.FindById(1001))!;
+        Assert.Equal(125, improved.CurrentAbility);
+        Assert.True(improved.ScoreST > tom.ScoreST, $"{improved.ScoreST} after {tom.ScoreST}");
+        var newgen = _database.Read(query => query.FindById(2_002_000_011))!;
+        Assert.Equal(("Sam Reed", "2009-08-01"), (newgen.Name, newgen.DateOfBirth));
         // The season is ranked after the carry, which drops the earlier file's percentiles.
         Assert.Equal("1", EligibilityTests.Read(path, "SELECT COUNT(*) FROM player_season_percentile WHERE PlayerUniqueId = 1001;"));
         DateTime built = File.GetLastWriteTimeUtc(path);
