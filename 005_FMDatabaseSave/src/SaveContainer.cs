@@ -15,8 +15,8 @@ namespace FMDatabase.Save;
 /// </code>
 /// A save is whole when its length is 16 + H + L; a shorter one is still being written. The
 /// decompressed body is numbered sections framed as <see cref="TaggedSections"/> says: 1 the clubs
-/// table (Cuid id, Cnam name), 2 the players table (Puid id, Pfna first name, Psna surname, Pdob
-/// date of birth as FmDate, Pclb club id, Pcab current ability, Ppab potential ability). The save readers add: 1 Ctcd
+/// table (Cuid id, Cnam name), 2 the players table (Puid id, Pclb club id, Pcab current
+/// ability, Ppab potential ability; a player's name and birth date are in his bio, section 3). The save readers add: 1 Ctcd
 /// team code and Cpar parent club id (none for a club without one); 2 the live records (<see cref="LiveRecordReader"/>); 3 the person records (<see cref="LiveBioReader"/>,
 /// <see cref="SaveStaffReader"/>); 4 the change journal; 5 contracts; 6 squads; 7 tactics; 8 league history; 9 transfer
 /// log; 10 trophies; 11 season stats; 12 club state; 13 divisions; 14 appearances; 15 future transfers; 16 interest;

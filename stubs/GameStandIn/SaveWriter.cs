@@ -71,8 +71,8 @@ public static class SaveWriter
         long records = writer.Length + 8;
         var (people, starts) = People(game, players, staff);
         writer.Section(3, people)
-            .Section(2, SectionWriter.Table(players.Select((player, i) => Row(("Puid", player.Id), ("Pfna", player.FirstName),
-                ("Psna", player.Surname), ("Pdob", Date(player.DateOfBirth)), ("Pclb", player.ClubId), ("Pcab", player.CurrentAbility),
+            .Section(2, SectionWriter.Table(players.Select((player, i) => Row(("Puid", player.Id),
+                ("Pclb", player.ClubId), ("Pcab", player.CurrentAbility),
                 ("Ppab", player.PotentialAbility), ("Phrp", player.HomeReputation), ("Pcrp", player.CurrentReputation),
                 ("Pwrp", player.WorldReputation), ("Ppos", player.PositionRatings()), ("Prec", records + starts[i]),
                 ("Patt", Enumerable.Range(0, 54).Select(offset => (byte)(5 * player.Attribute(PersonRecord.AttributeOffsets[offset]))).ToArray())))))

@@ -61,10 +61,12 @@ public sealed class GameFilesTests : IDisposable
         using var save = new DecompressedSave(body);
         var players = new SaveContainer.Image(save).Table(2);
 
-        Assert.Equal(["Reed", "Hale", "Moss"], players.Select(row => row.Text("Psna")));
-        Assert.Equal(new DateOnly(2005, 3, 14), FmDate.Decode((uint)players[0].Int("Pdob")!.Value, 1930, 2016));
+        Assert.Equal([120, 140, 60], players.Select(row => row.Int32("Pcab")));
         Assert.Equal(1u, save.U32(0));
         Assert.Throws<InvalidDataException>(() => new SaveContainer.Image(save).Section(4).Length);
+        // A file shorter than its prefix is no whole save either.
+        File.WriteAllBytes(body, [0x53, 0x41]);
+        Assert.Throws<InvalidDataException>(() => SaveContainer.Decompress(body, body + ".out"));
     }
 
     [Fact]

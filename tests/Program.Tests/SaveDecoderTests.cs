@@ -18,18 +18,18 @@ public sealed class SaveDecoderTests : IDisposable
         var game = GameDescription.Sample;
         var (layer, result) = Apply(game, game with
         {
-            Players = [game.Players[0] with { CurrentReputation = 7100, Attributes = new Dictionary<string, int> { ["Finishing"] = 18 } }, game.Players[1]],
+            Players = [game.Players[0] with { CurrentReputation = 7100, NationId = 8, Attributes = new Dictionary<string, int> { ["Finishing"] = 18 } }, game.Players[1]],
         });
 
-        Assert.Equal((2, 1), (result.Updated, result.Inserted));
+        Assert.Equal((2, 1, 3, 1), (result.Updated, result.Inserted, result.Season.SnapshotRows, result.NationsUpdated));
         var players = layer["players"];
         var uids = Enumerable.Range(0, players.Rows).Select(r => players.Column("UniqueId").GetInt(r)).ToList();
         int tom = uids.IndexOf(1001), kit = uids.IndexOf(2_002_000_010);
         long?[] Numbers(int row, params string[] columns) => [.. columns.Select(c => players.Column(c).GetInt(row))];
         Assert.Equal([7100, 20, 1, 18, 12], Numbers(tom, "CurrentReputation", "PosStriker", "PosGoalkeeper", "Finishing", "Passing"));
         Assert.Equal([60, 1, 20, 6], Numbers(kit, "CurrentAbility", "IsNewgen", "PosDefenderCentre", "Tackling"));
-        Assert.Equal("Kit Moss|Kit|Moss|2009-05-01|Northland|ST", string.Join('|',
-            [.. new[] { "Name", "FirstName", "Surname", "DateOfBirth", "NationName" }.Select(c => players.Column(c).GetText(kit)), players.Column("PositionSummary").GetText(tom)]));
+        Assert.Equal("Kit Moss|Kit|Moss|2009-05-01|Northland|ST|Southland", string.Join('|',
+            [.. new[] { "Name", "FirstName", "Surname", "DateOfBirth", "NationName" }.Select(c => players.Column(c).GetText(kit)), players.Column("PositionSummary").GetText(tom), players.Column("NationName").GetText(tom)]));
         Assert.Equal((99u, 2), (result.ManagedClub!.ClubId, result.SquadPlayerMappings));
         Assert.Equal(1, layer["save_league_history"].Rows);
         Assert.Equal(1, layer["save_transfers"].Rows);
