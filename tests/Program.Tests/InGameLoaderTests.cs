@@ -120,6 +120,23 @@ public sealed class InGameLoaderTests : IDisposable
     }
 
     [Fact]
+    public void UsersOwnLaunchOptionStaysThroughTheKeeperAndRemove()
+    {
+        File.WriteAllText(Config, File.ReadAllText(Config).Replace("\"10\"", "\"4000\"\n{\n\"LaunchOptions\"\t\t\"-windowed\"\n}\n\"10\""));
+        FmInstall.GameDirectoryOverride = _game;
+        _installer.Install(_game, _payload, null);
+
+        Assert.NotNull(SteamLaunchOptionKeeper.EnsureSet());
+        Assert.Contains("%command% -windowed\"", File.ReadAllText(Config));
+        // Already there in front of the user's own: nothing to put back.
+        Assert.Null(SteamLaunchOptionKeeper.EnsureSet());
+
+        // What Remove does to the option on macOS.
+        SteamLaunchOptions.Apply(_game, false, null);
+        Assert.Contains("\"LaunchOptions\"\t\t\"-windowed\"", File.ReadAllText(Config));
+    }
+
+    [Fact]
     public void KeeperRestoresADroppedLaunchOption()
     {
         FmInstall.GameDirectoryOverride = _game;

@@ -41,19 +41,21 @@ public static partial class SteamLaunchOptions
         return processes.Length > 0;
     }
 
-    /// <summary>Whether the signed-in user's config holds the loader's launch option for the game.
-    /// False when there is no config or Steam has no record of the game.</summary>
+    /// <summary>Whether the signed-in user's config holds the loader's launch option among the game's
+    /// launch options. False when there is no config or Steam has no record of the game.</summary>
     public static bool IsSet(string game) =>
         UserConfig() is { } config && AppId(game) is { } app && Find(File.ReadAllText(config), app) is { } found
-        && found.Value == OptionFor(game);
+        && found.Value.Contains(OptionFor(game), StringComparison.Ordinal);
 
-    /// <summary>Sets the loader's launch option for the game, or clears it. Steam must be closed.</summary>
+    /// <summary>Puts the loader's launch option in front of the user's own options for the game, or
+    /// takes only the loader's option out again. Steam must be closed.</summary>
     public static void Apply(string game, bool on, IProgress<string>? progress)
     {
         string config = UserConfig() ?? throw new InvalidOperationException($"No Steam user config under {SteamFolder}.");
         string app = AppId(game) ?? throw new InvalidOperationException($"Steam has no record of {game}.");
         string text = File.ReadAllText(config);
-        string value = Escape(on ? OptionFor(game) : "");
+        string own = Find(text, app) is { } current ? current.Value.Replace(OptionFor(game), "").Trim() : "";
+        string value = Escape(on ? $"{OptionFor(game)} {own}".TrimEnd() : own);
         if (Find(text, app) is { } found)
         {
             text = found.ValueAt < 0
