@@ -115,6 +115,27 @@ public sealed class FacesTests : IAsyncLifetime
         Assert.NotNull(_store.Find("8", 0));
     }
 
+    [Fact]
+    public async Task CacheKeepsToItsLimitAfterAClubPrefetchAndTheHostsDraw()
+    {
+        static FoundPlayer Newgen(long uid) => new(uid, 0, null, 2010, null, 1, 2, null, 3, null, null, null);
+        var faces = _services.GetRequiredService<FacePortraits>();
+        await SignInAsync();
+        await PayAsync();
+        await faces.PrefetchAsync([Newgen(11), Newgen(12)], "77", 2031);
+        // A limit of the two faces kept.
+        _limit = _store.TotalBytes;
+
+        await faces.PrefetchAsync([Newgen(11), Newgen(12), Newgen(13)], "77", 2031);
+        Assert.InRange(_store.TotalBytes, 1, _limit);
+
+        using var host = _services.GetRequiredService<InGameFaceHost>();
+        host.Start();
+        using var game = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{host.Port}/") };
+        Assert.True((await game.GetAsync("face/14.png?career=77&season=2031")).IsSuccessStatusCode);
+        Assert.InRange(_store.TotalBytes, 1, _limit);
+    }
+
     private Task SignInAsync() => SignInAsync(_site.Url, _services.GetRequiredService<BackroomClient>());
 
     /// <summary>Signs the session in through BackroomClient's code exchange, playing the browser's link step.</summary>

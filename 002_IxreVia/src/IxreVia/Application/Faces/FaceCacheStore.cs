@@ -91,7 +91,8 @@ public sealed class FaceCacheStore
         }
     }
 
-    /// <summary>Keeps a drawn face (PNG bytes), replacing an earlier one of the same holder.</summary>
+    /// <summary>Keeps a drawn face (PNG bytes), replacing an earlier one of the same holder, then trims
+    /// the cache back to its limit.</summary>
     public void Put(string uniqueId, int holderOrdinal, byte[] png)
     {
         Directory.CreateDirectory(_root);
@@ -99,6 +100,7 @@ public sealed class FaceCacheStore
         var temporary = path + ".tmp";
         File.WriteAllBytes(temporary, png);
         File.Move(temporary, path, overwrite: true);
+        Trim();
     }
 
     /// <summary>
