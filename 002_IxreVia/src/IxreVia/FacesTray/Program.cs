@@ -70,6 +70,9 @@ static class Program
         if (args.Contains("--settings", StringComparer.OrdinalIgnoreCase))
             ShowSettingsAtStart = true;
 
+        // The game and folders chosen in an earlier run, before the save watcher looks for saves.
+        TrayShell.ReadSettings();
+
         // Explicit shutdown: closing the settings window must not end the process, since the tray
         // keeps the app alive until an explicit exit.
         return BuildAvaloniaApp().StartWithClassicDesktopLifetime(args, Avalonia.Controls.ShutdownMode.OnExplicitShutdown);

@@ -1,3 +1,4 @@
+using System.Text.Json;
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Threading;
@@ -107,14 +108,55 @@ internal sealed class TrayShell : IDisposable
         CheckForUpdates: () => _ = _update.CheckAsync(),
         RestartToUpdate: _update.RestartToUpdate);
 
-    /// <summary>Changes a folder setting, then starts the save watcher over and notes it in the window.</summary>
+    /// <summary>Changes a folder setting and keeps it for the next start, then starts the save watcher
+    /// over and notes it in the window.</summary>
     private Task Apply(Action change, string note)
     {
         change();
+        try
+        {
+            Directory.CreateDirectory(Product.DataFolder);
+            File.WriteAllBytes(SettingsFile, JsonSerializer.SerializeToUtf8Bytes(new Settings(
+                FmToolsFolders.ActiveGame.Name, FmToolsFolders.FmUserDataFolderOverride, FmInstall.GameDirectoryOverride)));
+        }
+        catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
+        {
+            note += $" It could not be kept for the next start: {ex.Message}";
+        }
+
         _careers.Restart();
         _window?.ShowGameNote(note + " Looking for its saves again.");
         return Task.CompletedTask;
     }
+
+    /// <summary>
+    /// Takes up the game and folders chosen in an earlier run; called at start, before the save
+    /// watcher starts. A missing or unreadable file leaves the starting values, and a game this
+    /// version does not know leaves the active one.
+    /// </summary>
+    internal static void ReadSettings()
+    {
+        try
+        {
+            if (JsonSerializer.Deserialize<Settings>(File.ReadAllBytes(SettingsFile)) is { } kept)
+            {
+                FmToolsFolders.ActiveGame = FmGame.All.FirstOrDefault(game => game.Name == kept.Game) ?? FmToolsFolders.ActiveGame;
+                FmToolsFolders.FmUserDataFolderOverride = kept.DataFolder;
+                FmInstall.GameDirectoryOverride = kept.InstallFolder;
+            }
+        }
+        catch (Exception ex) when (ex is IOException or UnauthorizedAccessException or JsonException)
+        {
+            // The starting values stand.
+        }
+    }
+
+    /// <summary>The tray's own settings, apart from the face cache's shared file.</summary>
+    private static string SettingsFile => Path.Combine(Product.DataFolder, "settings.json");
+
+    /// <summary>What settings.json holds: the game by name, and the chosen data and install folders,
+    /// null where none is chosen.</summary>
+    private sealed record Settings(string? Game, string? DataFolder, string? InstallFolder);
 
     private async Task SignInAsync()
     {
