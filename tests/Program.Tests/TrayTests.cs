@@ -40,42 +40,13 @@ public class TrayTests : IDisposable
     }
 
     [Fact]
-    public async Task ShellFromTheProgramsServicesStartsSwitchesGameAndFoldersAndDisposes()
-    {
-        using var session = HeadlessUnitTestSession.StartNew(typeof(HeadlessHost));
-        var game = FmToolsFolders.ActiveGame;
-        var folder = FmToolsFolders.FmUserDataFolderOverride;
-        try
-        {
-            await session.Dispatch(async () =>
-            {
-                using var services = IxreVia.FacesTray.Program.BuildServices();
-                using var shell = new TrayShell(new App(), services);
-                shell.Start();
-                var actions = shell.Actions();
-
-                var other = FmGame.All.First(g => g != game);
-                await actions.SwitchGameAsync(other);
-                Assert.Equal(other, FmToolsFolders.ActiveGame);
-                await actions.ApplyFmFolderAsync("/somewhere/else");
-                Assert.Equal("/somewhere/else", FmToolsFolders.FmUserDataFolder);
-                await actions.ApplyFmFolderAsync(null);
-                Assert.Equal(other.DefaultUserDataFolder, FmToolsFolders.FmUserDataFolder);
-            }, CancellationToken.None);
-        }
-        finally
-        {
-            FmToolsFolders.ActiveGame = game;
-            FmToolsFolders.FmUserDataFolderOverride = folder;
-        }
-    }
-
-    [Fact]
-    public async Task ChosenDataFolderIsShownAndWatchedAfterExitAndANewStart()
+    public async Task ShellSwitchesGameAndFoldersAndKeepsThemForANewStart()
     {
         // As Program.Main does first.
         VelopackApp.Build().Run();
         using var session = HeadlessUnitTestSession.StartNew(typeof(HeadlessHost));
+        var game = FmToolsFolders.ActiveGame;
+        var other = FmGame.All.First(g => g != game);
         var chosen = Path.Combine(Path.GetTempPath(), "chosen-" + Guid.NewGuid().ToString("N"));
         // Dispatch takes the async body as a function giving a task: the second await waits for the body.
         await await session.Dispatch(async () =>
@@ -84,17 +55,24 @@ public class TrayTests : IDisposable
             using (var shell = new TrayShell(new App(), services))
             {
                 shell.Start();
-                await shell.Actions().ApplyFmFolderAsync(chosen);
+                var actions = shell.Actions();
+                await actions.SwitchGameAsync(other);
+                Assert.Equal(other, FmToolsFolders.ActiveGame);
+                await actions.ApplyFmFolderAsync("/somewhere/else");
+                await actions.ApplyFmFolderAsync(null);
+                Assert.Equal(other.DefaultUserDataFolder, FmToolsFolders.FmUserDataFolder);
+                await actions.ApplyFmFolderAsync(chosen);
             }
 
-            // A new start: the starting value, then what the program reads before the watcher starts.
+            // A new start: the starting values, then what the program reads before the watcher starts.
+            FmToolsFolders.ActiveGame = game;
             FmToolsFolders.FmUserDataFolderOverride = null;
             TrayShell.ReadSettings();
             using var again = IxreVia.FacesTray.Program.BuildServices();
             using var started = new TrayShell(new App(), again);
             started.Start();
 
-            Assert.Equal(chosen, FmToolsFolders.FmUserDataFolder);
+            Assert.Equal((other, chosen), (FmToolsFolders.ActiveGame, FmToolsFolders.FmUserDataFolder));
             var careers = again.GetRequiredService<CareerFiles>();
             for (var i = 0; i < 100 && !careers.Status.Contains(chosen); i++) await Task.Delay(100);
             Assert.Contains(chosen, careers.Status);
