@@ -65,6 +65,8 @@ static class Program
                 // On uninstall only: undo the in-game faces changes and remove autorun.
                 .OnBeforeUninstallFastCallback(_ =>
                 {
+                    // The loader is in the install chosen in the settings window, where one was chosen.
+                    Tray.TrayShell.ReadSettings();
                     FacesTray.Services.InGameFacesService.RemoveForUninstall();
                     Tray.RunAtLogin.Remove();
                 });

@@ -50,6 +50,12 @@ internal static class ShowSettingsSignal
                 }
             }
         });
-        return stop;
+        return new Listener(stop);
+    }
+
+    /// <summary>Stops the listening when disposed; disposing the token source alone would not cancel it.</summary>
+    private sealed class Listener(CancellationTokenSource stop) : IDisposable
+    {
+        public void Dispose() => stop.Cancel();
     }
 }
