@@ -48,8 +48,8 @@ public class TrayTests : IDisposable
         var game = FmToolsFolders.ActiveGame;
         var other = FmGame.All.First(g => g != game);
         var chosen = Path.Combine(Path.GetTempPath(), "chosen-" + Guid.NewGuid().ToString("N"));
-        // Dispatch takes the async body as a function giving a task: the second await waits for the body.
-        await await session.Dispatch(async () =>
+        // A body that gives a value is run to its end on the session's dispatcher, which carries on its awaits.
+        await session.Dispatch(async () =>
         {
             using (var services = IxreVia.FacesTray.Program.BuildServices())
             using (var shell = new TrayShell(new App(), services))
@@ -76,6 +76,7 @@ public class TrayTests : IDisposable
             var careers = again.GetRequiredService<CareerFiles>();
             for (var i = 0; i < 100 && !careers.Status.Contains(chosen); i++) await Task.Delay(100);
             Assert.Contains(chosen, careers.Status);
+            return true;
         }, CancellationToken.None);
     }
 
