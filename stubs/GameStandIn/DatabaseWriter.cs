@@ -3,6 +3,7 @@
 using FMDatabase;
 using IxreVia.Contracts.Import;
 using ZstdSharp;
+using static GameStandIn.SectionWriter;
 
 namespace GameStandIn;
 
@@ -105,8 +106,4 @@ public static class DatabaseWriter
         using var compressor = new Compressor();
         File.WriteAllBytes(path, compressor.Wrap(body).ToArray());
     }
-
-    static IReadOnlyList<(string, object)> Row(params (string, object)[] fields) => fields;
-
-    static byte[] Table(IEnumerable<IReadOnlyList<(string, object)>> rows) => SectionWriter.Table(rows);
 }

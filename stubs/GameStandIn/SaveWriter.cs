@@ -4,6 +4,7 @@ using System.Text;
 using FMDatabase;
 using FMDatabase.Save;
 using ZstdSharp;
+using static GameStandIn.SectionWriter;
 
 namespace GameStandIn;
 
@@ -222,8 +223,6 @@ public static class SaveWriter
 
     /// <summary>A date as the game stores it: year × 10000 + month × 100 + day.</summary>
     public static uint Date(DateOnly date) => (uint)(date.Year * 10000 + date.Month * 100 + date.Day);
-
-    static IReadOnlyList<(string, object)> Row(params (string, object)[] fields) => fields;
 
     static void Text(BinaryWriter writer, string? text)
     {

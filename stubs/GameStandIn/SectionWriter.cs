@@ -25,6 +25,9 @@ public sealed class SectionWriter
 
     public byte[] ToArray() => _body.ToArray();
 
+    /// <summary>A table row: its fields, tag and value, in order.</summary>
+    public static IReadOnlyList<(string Tag, object Value)> Row(params (string Tag, object Value)[] fields) => fields;
+
     /// <summary>A table payload; each value is a long (8 bytes), a string (UTF-8) or bytes as they are.</summary>
     public static byte[] Table(IEnumerable<IReadOnlyList<(string Tag, object Value)>> rows)
     {
