@@ -75,6 +75,23 @@ public sealed class CareerFilesTests : IDisposable
     }
 
     [Fact]
+    public async Task ASaveWrittenAgainWhileItIsBuiltIsBuiltAgain()
+    {
+        await BuildTheSampleAsync();
+        var later = _game.Later();
+        var latest = later with { Date = later.Date.AddDays(5) };
+        // The game saves again while the watcher is still building the save before.
+        var written = new TaskCompletionSource();
+        _careers.StatusChanged += () =>
+        {
+            if (_careers.Status.EndsWith("writing the database") && written.TrySetResult())
+                SaveWriter.Write(Path.Combine(_root, "user"), latest);
+        };
+        SaveWriter.Write(Path.Combine(_root, "user"), later);
+        await ReadyAt(latest.Date);
+    }
+
+    [Fact]
     public async Task ClubFaceCacheFetchesTheClubsNewgensOnlyForAPaidAccount()
     {
         await BuildTheSampleAsync();

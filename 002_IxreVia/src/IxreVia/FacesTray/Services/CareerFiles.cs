@@ -184,6 +184,13 @@ public sealed class CareerFiles : IDisposable
 
             foreach (string path in due)
             {
+                // The time seen before handling, so a change recorded meanwhile keeps the save pending.
+                DateTime seen;
+                lock (_lock)
+                {
+                    seen = _pending.GetValueOrDefault(path);
+                }
+
                 bool settled = await EnsureAsync(path, cancellationToken);
                 // An unsettled save keeps its old time, so it stays due and is retried on every
                 // poll until it settles or its file is gone.
@@ -191,7 +198,10 @@ public sealed class CareerFiles : IDisposable
                 {
                     lock (_lock)
                     {
-                        _pending.Remove(path);
+                        if (_pending.TryGetValue(path, out DateTime latest) && latest == seen)
+                        {
+                            _pending.Remove(path);
+                        }
                     }
                 }
             }
