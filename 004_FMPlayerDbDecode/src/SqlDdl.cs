@@ -345,9 +345,9 @@ public static class SqlDdl
                 continue;
             }
             int start = i;
-            if (element[i] is '"' or '\'' or '`')
+            if (element[i] is '"' or '\'' or '`' or '[')
             {
-                int closing = element.IndexOf(element[i], i + 1);
+                int closing = element.IndexOf(element[i] == '[' ? ']' : element[i], i + 1);
                 // A quoted identifier stays one token with its quotes, spaces included: "first
                 // name".
                 i = closing < 0 ? element.Length : closing + 1;
