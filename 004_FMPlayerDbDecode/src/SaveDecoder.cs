@@ -1099,10 +1099,10 @@ public static partial class SaveDecoder
         var table = NewTable(CareerSchema.CreateDetailedStatsTable, 0);
         var playerUid = table.Column("PlayerUniqueId");
         var holderId = table.Column("HolderId");
-        var season_ = table.Column("Season");
+        var seasonColumn = table.Column("Season");
         var stint = table.Column("Stint");
         var scopeKey = table.Column("ScopeKey");
-        var gameDate_ = table.Column("GameDate");
+        var gameDateColumn = table.Column("GameDate");
         var teamCode = table.Column("TeamCode");
         var clubId = table.Column("ClubId");
         var club = table.Column("Club");
@@ -1197,10 +1197,10 @@ public static partial class SaveDecoder
                 }
                 playerUid.SetInt(row, uid);
                 holderId.SetInt(row, 0);
-                season_.SetText(row, season);
+                seasonColumn.SetText(row, season);
                 stint.SetInt(row, currentStint);
                 scopeKey.SetText(row, scope);
-                gameDate_.SetText(row, captured);
+                gameDateColumn.SetText(row, captured);
                 teamCode.SetInt(row, team);
                 clubId.SetInt(row, homeClub.ClubId);
                 club.SetText(row, homeClub.Club);
