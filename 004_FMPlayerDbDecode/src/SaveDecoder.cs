@@ -1346,9 +1346,9 @@ public static partial class SaveDecoder
             }
         }
 
-        var profiles_ = NewTable(CareerSchema.CreateRingCompetitionsTable, profiled.Count);
+        var ringCompetitions = NewTable(CareerSchema.CreateRingCompetitionsTable, profiled.Count);
         var verdicts = new Dictionary<long, string>();
-        var row_ = 0;
+        var ringRow = 0;
         foreach (var (competition, profile) in profiled)
         {
             var mean = profile.AgeCount == 0 ? (double?)null : (double)profile.AgeSum / profile.AgeCount;
@@ -1359,21 +1359,21 @@ public static partial class SaveDecoder
                 ? average < 22.5 ? "youth" : "senior"
                 : "unknown";
             verdicts[competition] = verdict;
-            profiles_.Column("Competition").SetInt(row_, competition);
-            profiles_.Column("Seasons").SetInt(row_, profile.Seasons.Count);
-            profiles_.Column("Players").SetInt(row_, profile.Players.Count);
-            profiles_.Column("Rows").SetInt(row_, profile.Rows);
-            profiles_.Column("Minutes").SetInt(row_, profile.Minutes);
-            profiles_.Column("MeanAge").SetReal(row_, mean);
-            profiles_.Column("MeanCurrentAbility").SetReal(row_, profile.AbilityCount == 0 ? null : (double)profile.AbilitySum / profile.AbilityCount);
-            profiles_.Column("Under22Share").SetReal(row_, profile.AgeCount == 0 ? null : 1.0 * profile.Under22 / profile.AgeCount);
-            profiles_.Column("Tier").SetText(row_, verdict);
-            row_++;
+            ringCompetitions.Column("Competition").SetInt(ringRow, competition);
+            ringCompetitions.Column("Seasons").SetInt(ringRow, profile.Seasons.Count);
+            ringCompetitions.Column("Players").SetInt(ringRow, profile.Players.Count);
+            ringCompetitions.Column("Rows").SetInt(ringRow, profile.Rows);
+            ringCompetitions.Column("Minutes").SetInt(ringRow, profile.Minutes);
+            ringCompetitions.Column("MeanAge").SetReal(ringRow, mean);
+            ringCompetitions.Column("MeanCurrentAbility").SetReal(ringRow, profile.AbilityCount == 0 ? null : (double)profile.AbilitySum / profile.AbilityCount);
+            ringCompetitions.Column("Under22Share").SetReal(ringRow, profile.AgeCount == 0 ? null : 1.0 * profile.Under22 / profile.AgeCount);
+            ringCompetitions.Column("Tier").SetText(ringRow, verdict);
+            ringRow++;
         }
         for (var row = 0; row < stats.Rows; row++)
             if (ring.GetInt(row) is { } competition) tier.SetText(row, verdicts.GetValueOrDefault(competition));
             else tier.SetNull(row);
-        AddOrReplace(layer, profiles_);
+        AddOrReplace(layer, ringCompetitions);
     }
 
     /// <summary>Removes <c>save_squad_players</c> memberships (and the squad counts they imply) for players not kept.</summary>
