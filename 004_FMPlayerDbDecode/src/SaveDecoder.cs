@@ -1306,8 +1306,8 @@ public static partial class SaveDecoder
         var season = stats.Column("Season");
         var scope = stats.Column("ScopeKey");
         var ring = stats.Column("RingCompetition");
-        var ringMatches = stats.Column("RingCompetitionMatches");
-        var ringFigure = stats.Column("RingMatches");
+        var ringCompetitionMatches = stats.Column("RingCompetitionMatches");
+        var ringMatches = stats.Column("RingMatches");
         var minutes = stats.Column("Minutes");
         var tier = stats.Column("CompetitionTier");
 
@@ -1321,8 +1321,8 @@ public static partial class SaveDecoder
             // the competition must supply more than half of the ring's matches. 6 of 10 counts (12
             // > 10), and 5 of 10 does not (10 > 10 is false). A NULL in either value makes the
             // comparison false, so the row is skipped.
-            var matches = ringMatches.GetInt(row) * 2;
-            var figure = ringFigure.GetInt(row);
+            var matches = ringCompetitionMatches.GetInt(row) * 2;
+            var figure = ringMatches.GetInt(row);
             if (!(matches > figure)) continue;
             if (!profiled.TryGetValue(competition, out var profile)) profiled[competition] = profile = new();
             var rowSeason = season.GetText(row)!;
