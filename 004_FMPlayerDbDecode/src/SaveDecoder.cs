@@ -1333,16 +1333,16 @@ public static partial class SaveDecoder
             profile.Minutes += minutes.GetInt(row)!.Value;
             // Age and ability count only when a snapshot row exists for the same player, holder
             // and season. Values of 0 or less are left out of the means.
-            if (profiles.TryGetValue((player, holder.GetInt(row).GetValueOrDefault(), rowSeason), out var age))
+            if (profiles.TryGetValue((player, holder.GetInt(row).GetValueOrDefault(), rowSeason), out var snapshot))
             {
-                if (age.Age is > 0)
+                if (snapshot.Age is > 0)
                 {
-                    profile.AgeSum += age.Age.Value;
+                    profile.AgeSum += snapshot.Age.Value;
                     profile.AgeCount++;
                     // Ages up to 21 count as under 22.
-                    if (age.Age <= 21) profile.Under22++;
+                    if (snapshot.Age <= 21) profile.Under22++;
                 }
-                if (age.Ability is > 0) { profile.AbilitySum += age.Ability.Value; profile.AbilityCount++; }
+                if (snapshot.Ability is > 0) { profile.AbilitySum += snapshot.Ability.Value; profile.AbilityCount++; }
             }
         }
 
