@@ -425,8 +425,8 @@ public sealed partial class ShippedDatabaseDecoder(Action<ImportProgress>? progr
                 club.ShortName,
                 club.NationId == 0 ? null : club.NationId,
                 club.City is { } city ? (long)city.Id : null,
-                club.City is { } cityValue ? (double)cityValue.Latitude : null,
-                club.City is { } cityValue2 ? (double)cityValue2.Longitude : null,
+                club.City is { } cityValue ? cityValue.Latitude : null,
+                club.City is { } cityValue2 ? cityValue2.Longitude : null,
             ], [id]);
             state.Replace(
             [
