@@ -602,8 +602,8 @@ public sealed partial class ShippedDatabaseDecoder(Action<ImportProgress>? progr
             {
                 // Index 7 of a competition row is its NationId, as CompetitionRows writes it. It
                 // is null when the competition isn't in the table.
-                var uid = competitions.Find([(long)competitionId])?[7];
-                bindings.Replace([competitionId, uid, Text(entry.Gender), entry.Index], [competitionId]);
+                var nationId = competitions.Find([(long)competitionId])?[7];
+                bindings.Replace([competitionId, nationId, Text(entry.Gender), entry.Index], [competitionId]);
             }
         }
 
