@@ -821,7 +821,7 @@ public sealed partial class ShippedDatabaseDecoder(Action<ImportProgress>? progr
 
         // Each competition's season total: the 98th percentile of its appearances, or the
         // highest where it has fewer than ten rows.
-        var gamesByClubSeason = played
+        var gamesByCompetitionSeason = played
             .Where(r => r.Season >= last - 1 && r.Season <= last)
             .GroupBy(r => (r.CompetitionId, r.Season))
             .ToDictionary(g => g.Key, g =>
@@ -866,7 +866,7 @@ public sealed partial class ShippedDatabaseDecoder(Action<ImportProgress>? progr
             appearances.SetInt(r0, count);
             // The league games are the competition's season total, and never fewer than the
             // row's own appearances.
-            games.SetInt(r0, Math.Max(count, gamesByClubSeason.GetValueOrDefault((competitionId, year))));
+            games.SetInt(r0, Math.Max(count, gamesByCompetitionSeason.GetValueOrDefault((competitionId, year))));
             r0++;
         }
         return table;
