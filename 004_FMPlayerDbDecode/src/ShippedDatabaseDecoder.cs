@@ -854,20 +854,20 @@ public sealed partial class ShippedDatabaseDecoder(Action<ImportProgress>? progr
         var competition = table.Column("CompetitionId");
         var appearances = table.Column("Appearances");
         var games = table.Column("LeagueGames");
-        int r0 = 0;
+        int position = 0;
         // Ordering by the tuple key sorts rows by player, then season, club and competition. The
         // table gets the same row order on every run, whatever the dictionary's order.
         foreach (var ((player, year, clubId, competitionId), count) in seasonRows.OrderBy(e => e.Key))
         {
-            uid.SetInt(r0, player);
-            season.SetInt(r0, year);
-            club.SetInt(r0, clubId);
-            competition.SetInt(r0, competitionId);
-            appearances.SetInt(r0, count);
+            uid.SetInt(position, player);
+            season.SetInt(position, year);
+            club.SetInt(position, clubId);
+            competition.SetInt(position, competitionId);
+            appearances.SetInt(position, count);
             // The league games are the competition's season total, and never fewer than the
             // row's own appearances.
-            games.SetInt(r0, Math.Max(count, gamesByCompetitionSeason.GetValueOrDefault((competitionId, year))));
-            r0++;
+            games.SetInt(position, Math.Max(count, gamesByCompetitionSeason.GetValueOrDefault((competitionId, year))));
+            position++;
         }
         return table;
     }
