@@ -602,12 +602,12 @@ public static class ArrowContainer
 
         // The first batch is read before the schema is used, and a table with no batches falls
         // back to the reader's own schema.
-        var first = reader.ReadNextRecordBatch();
+        var batch = reader.ReadNextRecordBatch();
 
         // The columns' kinds come from the schema; a table with no batch still has one on the
         // reader. Every batch is then copied in at its offset, and the total must match the
         // manifest.
-        var columns = (first?.Schema ?? reader.Schema).FieldsList
+        var columns = (batch?.Schema ?? reader.Schema).FieldsList
             .Select(field => (field.Name, Kind: KindOf(field.DataType, name, field.Name)))
             .ToList();
 
@@ -622,13 +622,13 @@ public static class ArrowContainer
         // The check above caps rows at stored bytes over columns: a 4,000-byte entry with 4
         // columns allows up to 1,000 rows. The checked cast still throws OverflowException for a
         // count past int.MaxValue.
-        var layer = new CareerTable(name, createSql, columns, checked((int)rows));
+        var table = new CareerTable(name, createSql, columns, checked((int)rows));
         int offset = 0;
 
-        while (first is not null)
+        while (batch is not null)
         {
             // Checked before Fill, so no batch writes past the rows the columns were sized for.
-            if (offset + first.Length > rows)
+            if (offset + batch.Length > rows)
             {
                 throw new InvalidDataException(
                     $"{name} should hold {rows} rows and the container holds more.");
@@ -636,15 +636,15 @@ public static class ArrowContainer
 
             for (int index = 0; index < columns.Count; index++)
             {
-                Fill(layer.Columns[index], first.Column(index), offset, first.Length);
+                Fill(table.Columns[index], batch.Column(index), offset, batch.Length);
             }
 
-            offset += first.Length;
+            offset += batch.Length;
 
             // Each batch is released before the next is read, so at most one batch's buffers are
             // held at a time.
-            first.Dispose();
-            first = reader.ReadNextRecordBatch();
+            batch.Dispose();
+            batch = reader.ReadNextRecordBatch();
         }
 
         // A container holding fewer rows than its manifest states is refused as well as one
@@ -655,7 +655,7 @@ public static class ArrowContainer
                 $"{name} should hold {rows} rows and the container held {offset}.");
         }
 
-        return layer;
+        return table;
     }
 
     private static CareerColumnKind KindOf(IArrowType type, string table, string column)
