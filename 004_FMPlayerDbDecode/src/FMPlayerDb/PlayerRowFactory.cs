@@ -217,7 +217,7 @@ public static class PlayerRowFactory
         c.HomeReputation.SetIntFast(row, data.I16(technicalStart - 45) * 50);
         c.CurrentReputation.SetIntFast(row, data.I16(technicalStart - 43) * 50);
         c.WorldReputation.SetIntFast(row, data.I16(technicalStart - 41) * 50);
-        c.Ethnicity.SetIntFast(row, Enum(data[bioStart + 5], 10));
+        c.Ethnicity.SetIntFast(row, NullAbove(data[bioStart + 5], 10));
         // Bytes 0..19 shift to tones 1..20; anything larger is null.
         c.SkinTone.SetIntFast(row, data[bioStart + 8] <= 19 ? data[bioStart + 8] + 1 : null);
         c.HairColour.SetIntFast(row, HairColourOf(data[bioStart + 6]));
@@ -288,7 +288,7 @@ public static class PlayerRowFactory
     /// <summary>
     /// Keeps values from 0 to max inclusive; larger bytes become null.
     /// </summary>
-    private static int? Enum(byte value, int max) => value > max ? null : value;
+    private static int? NullAbove(byte value, int max) => value > max ? null : value;
 
     /// <summary>
     /// Negative raw values encode a range, not an exact potential. A raw of -8 gives scaled 8 and
