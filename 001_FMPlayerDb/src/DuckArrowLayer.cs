@@ -97,9 +97,9 @@ public static class DuckArrowLayer
         if (!holdOpen) connection.Dispose();
         if (steps is not null)
         {
-            var slowest = timings.ToList();
+            var measured = timings.ToList();
             // Keeps the MaxTablesAtOnce tables with the most rows.
-            var top = slowest
+            var top = measured
                 .OrderByDescending(t => t.Rows).Take(MaxTablesAtOnce)
                 .Select(t => $"{t.Table} {t.Rows:N0} rows {Seconds(t.Read)} + {Seconds(t.Staged)} + {Seconds(t.Inserted)} s");
             // Stage totals are summed across threads, so they can exceed the wall-clock table
@@ -107,8 +107,8 @@ public static class DuckArrowLayer
             // s table stage.
             steps($"open {Seconds(opened)} s, create {Seconds(created - opened)} s, tables {Seconds(tablesReady - created)} s on " +
                 $"{Math.Min(ReadConcurrency.Threads, MaxTablesAtOnce)} threads " +
-                $"(Arrow read {Seconds(Total(slowest, t => t.Read))} s, staged {Seconds(Total(slowest, t => t.Staged))} s, " +
-                $"inserted {Seconds(Total(slowest, t => t.Inserted))} s across {slowest.Count} tables; {string.Join(", ", top)}), " +
+                $"(Arrow read {Seconds(Total(measured, t => t.Read))} s, staged {Seconds(Total(measured, t => t.Staged))} s, " +
+                $"inserted {Seconds(Total(measured, t => t.Inserted))} s across {measured.Count} tables; {string.Join(", ", top)}), " +
                 $"{(holdOpen ? "held open" : "close " + Seconds(clock.Elapsed - tablesReady) + " s")}");
         }
         return holdOpen ? connection : null!;
