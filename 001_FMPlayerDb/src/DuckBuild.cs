@@ -304,16 +304,16 @@ public static class DuckBuild
         // temporary table left behind by a failed rewrite is dropped by SealPair.
         var temp = $"__rewrite_{Guid.NewGuid():N}";
 
-        var typeRef = match.Groups[1];
+        var nameGroup = match.Groups[1];
         var types = ColumnTypes(connection, table);
         var columns = types.Keys.ToArray();
-        // The values in replaced are SQL expressions, despite the variable name; columns without
-        // an entry copy their current value through the alias p.
-        var selects = columns.Select(c => replaced.TryGetValue(c, out var type) ? type : $"p.{DuckDdl.Quote(c)}");
+        // The values in replaced are SQL expressions; columns without an entry copy their current
+        // value through the alias p.
+        var selects = columns.Select(c => replaced.TryGetValue(c, out var expression) ? expression : $"p.{DuckDdl.Quote(c)}");
 
         // The DDL is re-run with only its table name swapped for the temporary one, so the copy
         // keeps the original's column types, defaults and constraints exactly.
-        Execute(connection, ddl[..typeRef.Index] + home + "." + temp + ddl[(typeRef.Index + typeRef.Length)..]);
+        Execute(connection, ddl[..nameGroup.Index] + home + "." + temp + ddl[(nameGroup.Index + nameGroup.Length)..]);
         Execute(connection,
             $"INSERT INTO {home}.{temp} ({string.Join(", ", columns.Select(DuckDdl.Quote))}) " +
             $"SELECT {string.Join(", ", selects)} FROM {catalog}.{DuckDdl.Quote(table)} p {join} ORDER BY p.rowid;");
@@ -377,18 +377,18 @@ public static class DuckBuild
         // inside a SQL string literal.
         Execute(connection,
             $"ATTACH IF NOT EXISTS '{pair.Save.Replace('\\', '/').Replace("'", "''")}' AS {SaveCatalog} (ROW_GROUP_SIZE {SaveRowGroupSize});");
-        var promise = "sv.main";
+        var attached = "sv.main";
         if (pair.Scratch is string scratch)
         {
             Execute(connection,
                 $"ATTACH IF NOT EXISTS '{scratch.Replace('\\', '/').Replace("'", "''")}' AS {ScratchCatalog} (ROW_GROUP_SIZE {SaveRowGroupSize});");
-            promise += ",scratch.main";
+            attached += ",scratch.main";
         }
 
         // search_path joins catalog.schema pairs, and scratch is last so the save
         // catalog still decides SELECT resolution for the name both happen to hold.
-        var all = (string)Scalar(connection, "SELECT current_database();")!;
-        Execute(connection, $"SET search_path = '{SearchPathEntry(all)},{promise}';");
+        var current = (string)Scalar(connection, "SELECT current_database();")!;
+        Execute(connection, $"SET search_path = '{SearchPathEntry(current)},{attached}';");
         // From here Route, HomeOf and CheckpointPublished treat this connection as paired.
         Paired.AddOrUpdate(connection, pair);
     }
@@ -519,21 +519,21 @@ public static class DuckBuild
         }
 
         // Removes every "__" table in any own catalog, including temporaries left by RewriteTable.
-        foreach (var scratch in tables.Where(t => t.Table.StartsWith("__", StringComparison.Ordinal)))
+        foreach (var temporary in tables.Where(t => t.Table.StartsWith("__", StringComparison.Ordinal)))
         {
-            Execute(connection, $"DROP TABLE {DuckDdl.Quote(scratch.Catalog)}.main.{DuckDdl.Quote(scratch.Table)};");
+            Execute(connection, $"DROP TABLE {DuckDdl.Quote(temporary.Catalog)}.main.{DuckDdl.Quote(temporary.Table)};");
         }
 
         // The dropped tables are also taken out of the list, so placement checks and the returned
         // lists ignore them.
         tables.RemoveAll(t => t.Table.StartsWith("__", StringComparison.Ordinal));
         // Tables built in the scratch file are rewritten into the file they belong in.
-        foreach (var mistake in tables.Where(t => t.Catalog.Equals(ScratchCatalog, StringComparison.OrdinalIgnoreCase)).ToList())
+        foreach (var scratchTable in tables.Where(t => t.Catalog.Equals(ScratchCatalog, StringComparison.OrdinalIgnoreCase)).ToList())
         {
             // With an empty join and no replacements this is a plain move. A save table goes to
             // the save file, while any other table is rebuilt in scratch, because HomeOf falls
             // back to its current catalog.
-            RewriteTable(connection, mistake.Table, "", new Dictionary<string, string>());
+            RewriteTable(connection, scratchTable.Table, "", new Dictionary<string, string>());
         }
 
         // Mirrors where the rewrite above placed each scratch table, so the list matches the files
