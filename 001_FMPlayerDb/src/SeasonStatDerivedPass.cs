@@ -336,10 +336,10 @@ public sealed class SeasonStatDerivedPass
                 ? $"CAST(SUM(CASE WHEN HasDetailedData = 1 THEN {column} END) AS DOUBLE) AS {column}"
                 : $"CAST(SUM({column}) AS DOUBLE) AS {column}";
 
-        bool hasClubState = columns.Contains("CompetitionTier");
+        bool hasCompetitionTier = columns.Contains("CompetitionTier");
         // MAX over a boolean: one youth row marks the whole line youth. A line whose tiers are all
         // NULL falls back to FALSE.
-        string isYouth = hasClubState ? "COALESCE(MAX(CompetitionTier = 'youth'), FALSE)" : "FALSE";
+        string isYouth = hasCompetitionTier ? "COALESCE(MAX(CompetitionTier = 'youth'), FALSE)" : "FALSE";
         bool hasDivision = columns.Contains(DivisionIdColumn);
         // A line spanning several rows takes the division of its row with the most minutes.
         string division = hasDivision ? $"arg_max({DivisionIdColumn}, Minutes)" : "CAST(NULL AS INTEGER)";
@@ -517,10 +517,10 @@ public sealed class SeasonStatDerivedPass
             new[] { f.Name + "Pctl", f.Name + "LeaguePctl",
                     f.Name + "WeightedPctl" }).ToArray();
         // The configured weight and its complement, rendered and read back the same way.
-        string toughnessWeight = _options.LeagueStrengthWeight.ToString("R", CultureInfo.InvariantCulture);
-        string abilityWeight = (1 - _options.LeagueStrengthWeight).ToString("R", CultureInfo.InvariantCulture);
-        double leagueWeight = double.Parse(toughnessWeight, CultureInfo.InvariantCulture);
-        double abilityWeightValue = double.Parse(abilityWeight, CultureInfo.InvariantCulture);
+        string leagueWeightText = _options.LeagueStrengthWeight.ToString("R", CultureInfo.InvariantCulture);
+        string abilityWeightText = (1 - _options.LeagueStrengthWeight).ToString("R", CultureInfo.InvariantCulture);
+        double leagueWeight = double.Parse(leagueWeightText, CultureInfo.InvariantCulture);
+        double abilityWeight = double.Parse(abilityWeightText, CultureInfo.InvariantCulture);
 
         Run(connection, "ranks table",
             $"CREATE OR REPLACE TEMP TABLE {RanksTable} (LineId BIGINT, "
@@ -578,7 +578,7 @@ public sealed class SeasonStatDerivedPass
                     // × 60 = 70.6. That blend is then ranked again within the weighted cell.
                     weighted[line] = Ranker.IsNull(leagueStrength[line])
                         ? Ranker.Null
-                        : abilityWeightValue * leagueShare[line] + leagueWeight * leagueStrength[line];
+                        : abilityWeight * leagueShare[line] + leagueWeight * leagueStrength[line];
                 }
 
                 // The blend is already oriented, so higher is always better here.
@@ -640,8 +640,8 @@ public sealed class SeasonStatDerivedPass
     /// </returns>
     private int Write(DbConnection connection, IReadOnlySet<string> carried)
     {
-        string catalogue = "player_season_percentile";
-        string staging = catalogue + "_building";
+        string store = "player_season_percentile";
+        string staging = store + "_building";
         List<string> metrics = SeasonStatFields.RankedFields.SelectMany(f =>
             new[] { f.Name + "Pctl", f.Name + "LeaguePctl",
                     f.Name + "WeightedPctl" }).ToList();
@@ -687,8 +687,8 @@ public sealed class SeasonStatDerivedPass
         // Counts non-null percentile cells over the whole staged table, carried rows included.
         int populated = (int)connection.Count($"SELECT {string.Join(" + ", metrics.Select(c => $"COUNT({c})"))} FROM {staging};");
         // The old store is dropped only once staging is complete; staging then takes its name.
-        connection.Execute($"DROP TABLE IF EXISTS {catalogue};");
-        connection.Execute($"ALTER TABLE {staging} RENAME TO {catalogue};");
+        connection.Execute($"DROP TABLE IF EXISTS {store};");
+        connection.Execute($"ALTER TABLE {staging} RENAME TO {store};");
         return populated;
     }
 
