@@ -526,24 +526,24 @@ public static class SeasonHistory
         return Convert.ToInt32(command.ExecuteScalar());
     }
 
-    private static bool HasTable(DbConnection connection, string schema, string table)
+    private static bool HasTable(DbConnection connection, string catalog, string table)
     {
         // A table counts as present only when it reports at least one column.
-        return ReadColumns(connection, schema, table).Count > 0;
+        return ReadColumns(connection, catalog, table).Count > 0;
     }
 
-    private static HashSet<string> ReadColumns(DbConnection connection, string schema, string table)
+    private static HashSet<string> ReadColumns(DbConnection connection, string catalog, string table)
     {
         var columns = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         using var command = connection.CreateCommand();
-        // table_schema is always 'main'; the schema argument actually selects the catalog, either
-        // the target's own or the attached "previous".
+        // table_schema is always 'main'; the catalog argument selects the catalog, either the
+        // target's own or the attached "previous".
         command.CommandText = "SELECT column_name FROM information_schema.columns " +
             "WHERE table_schema = 'main' AND table_name = $table " +
             "AND (CASE WHEN $schema = 'main' THEN " + DuckBuild.OwnCatalogs("table_catalog") +
             " ELSE table_catalog = $schema END);";
         DuckParameters.AddNamed(command.Parameters, "$table", table);
-        DuckParameters.AddNamed(command.Parameters, "$schema", schema);
+        DuckParameters.AddNamed(command.Parameters, "$schema", catalog);
         using var reader = command.ExecuteReader();
         while (reader.Read()) columns.Add(reader.GetString(0));
         return columns;
