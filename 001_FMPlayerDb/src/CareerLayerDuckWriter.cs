@@ -102,7 +102,7 @@ public static class CareerLayerDuckWriter
         string columnList = string.Join(", ", columns.Select(c => DuckDdl.Quote(c.Name)));
         // The column lookup here cannot miss, because Write has already thrown for any column
         // absent from types.
-        Target[] target = [.. columns.Select(c => Kind(types[c.Name]))];
+        Target[] targets = [.. columns.Select(c => Kind(types[c.Name]))];
 
         string stage = "__layer_stage";
         // The stage has one fixed name, so tables are staged one at a time on this connection.
@@ -127,7 +127,7 @@ public static class CareerLayerDuckWriter
                     if ((row & 0xFFFF) == 0) cancellationToken.ThrowIfCancellationRequested();
                     IDuckDBAppenderRow line = appender.CreateRow();
                     for (int i = 0; i < columns.Count; i++)
-                        if (!Append(line, columns[i], row, target[i])) coerced++;
+                        if (!Append(line, columns[i], row, targets[i])) coerced++;
                     line.EndRow();
                 }
             }

@@ -509,11 +509,11 @@ public sealed class DuckRowWriter : IDisposable
     [MemberNotNull(nameof(_kinds))]
     private void LayoutFirst()
     {
-        var stage = StageColumns();
+        var stageColumns = StageColumns();
         var types = DuckBuild.ColumnTypes(_connection, _table);
-        foreach (var column in stage)
+        foreach (var column in stageColumns)
             if (!types.ContainsKey(column)) throw new InvalidOperationException(_table + " has no column " + column + ".");
-        _declared = stage.Select(c => types[c]).ToArray();
+        _declared = stageColumns.Select(c => types[c]).ToArray();
         _integers = new long[_width][];
         _reals = new double[_width][];
         _objects = new object?[_width][];

@@ -94,8 +94,8 @@ public static class FacesCareerHandoff
                 // FM-Faces only ever reads Season out of it.
                 string.Equals(table, "player_season_stats", StringComparison.OrdinalIgnoreCase)
                     ? (IReadOnlyCollection<string>)["Season"] : null,
-                rows =>
-                    string.Equals(rows, "players", StringComparison.OrdinalIgnoreCase)
+                table =>
+                    string.Equals(table, "players", StringComparison.OrdinalIgnoreCase)
                         ? "COALESCE(CAST(IsNewgen AS INTEGER), 0) <> 0" : null);
 
             // The copy only appears under its real name once complete, so a reader sees either the

@@ -343,21 +343,21 @@ public static class StaffProjectionStore
         using var command = connection.CreateCommand();
         command.CommandText = $"SELECT {select} FROM {qualified} WHERE Age IS NOT NULL AND CurrentAbility IS NOT NULL ORDER BY StaffId;";
         using var rows = command.ExecuteReader();
-        var contract = Enumerable.Range(0, rows.FieldCount)
+        var columnProperties = Enumerable.Range(0, rows.FieldCount)
             .Select(i => properties[rows.GetName(i)])
             .ToArray();
         while (rows.Read())
         {
             var row = new StaffRow();
-            for (var i = 0; i < contract.Length; i++)
+            for (var i = 0; i < columnProperties.Length; i++)
             {
                 // A null leaves the property at its default.
                 if (rows.IsDBNull(i)) continue;
                 // Convert.ChangeType cannot target Nullable<T>, so the value is converted to the
                 // underlying type first. For example, a value for an int? property is converted to
                 // int.
-                var type = Nullable.GetUnderlyingType(contract[i].PropertyType) ?? contract[i].PropertyType;
-                contract[i].SetValue(row, Convert.ChangeType(rows.GetValue(i), type, CultureInfo.InvariantCulture));
+                var type = Nullable.GetUnderlyingType(columnProperties[i].PropertyType) ?? columnProperties[i].PropertyType;
+                columnProperties[i].SetValue(row, Convert.ChangeType(rows.GetValue(i), type, CultureInfo.InvariantCulture));
             }
 
             result.Add(row);

@@ -223,7 +223,7 @@ public static partial class DuckDbConverter
                 }
                 // A table with no indexes gets an empty list, never null.
                 result.Add(new Table(table, columns, createSql,
-                    indexes.TryGetValue(table, out var made) ? made : (IReadOnlyList<string>)[]));
+                    indexes.TryGetValue(table, out var tableIndexes) ? tableIndexes : (IReadOnlyList<string>)[]));
             }
         }
         return result;
