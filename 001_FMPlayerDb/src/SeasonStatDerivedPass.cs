@@ -802,7 +802,7 @@ public sealed class SeasonStatDerivedPass
     private sealed class Ranker(int count)
     {
         /// <summary>The "no value" reading.</summary>
-        public static readonly double Null = (double)Sentinel.Null;
+        public static readonly double Null = Sentinel.Null;
 
         /// <summary>
         /// _order and _keys are shared by every call. Each call refills them through Bucket or its
