@@ -83,7 +83,7 @@ public static class DesktopCareerFiles
 
         // A file that vanished after listing gets a default time and zero size, which sorts it
         // last.
-        var db = new BuiltDatabase(
+        return new BuiltDatabase(
             Path: path,
             Modified: file.Exists ? file.LastWriteTime : default,
             SizeBytes: file.Exists ? file.Length : 0,
@@ -97,7 +97,6 @@ public static class DesktopCareerFiles
             // A career id of 0 is treated as absent, like a missing or unparsable one.
             CareerId = uint.TryParse(Value("SaveCareerId"), out uint careerId) && careerId != 0 ? careerId : null,
         };
-        return db;
     }
 
     // Converts a legacy SQLite career file to DuckDB and retires the old one.

@@ -305,8 +305,7 @@ public static class DuckBuild
         var temp = $"__rewrite_{Guid.NewGuid():N}";
 
         var nameGroup = match.Groups[1];
-        var types = ColumnTypes(connection, table);
-        var columns = types.Keys.ToArray();
+        var columns = ColumnTypes(connection, table).Keys.ToArray();
         // The values in replaced are SQL expressions; columns without an entry copy their current
         // value through the alias p.
         var selects = columns.Select(c => replaced.TryGetValue(c, out var expression) ? expression : $"p.{DuckDdl.Quote(c)}");

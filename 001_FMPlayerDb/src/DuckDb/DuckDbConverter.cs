@@ -447,8 +447,7 @@ public static partial class DuckDbConverter
         using var duck = new DuckDBConnection(duckConnectionString);
         duck.Open();
 
-        var columns = table.Columns;
-        var targets = columns.Select(c => c.Type).ToArray();
+        var targets = table.Columns.Select(c => c.Type).ToArray();
         long rows = 0, coerced = 0;
 
         using var read = lite.CreateCommand();
