@@ -7,9 +7,9 @@ namespace FMPlayerDb;
 /// Seasons per peer group below which no percentile is stored.
 /// </param>
 public sealed record SeasonPercentileOptions(
-    int MinutesFloor = 900,
-    int MinPeers = 10,
-    double LeagueStrengthWeight = 0.47)
+    int MinutesFloor = SeasonStatDerivedPass.MinutesFloor,
+    int MinPeers = SeasonStatDerivedPass.MinPeers,
+    double LeagueStrengthWeight = SeasonStatDerivedPass.LeagueStrengthWeight)
 {
     /// <summary>The default options.</summary>
     public static SeasonPercentileOptions Default { get; } = new();
