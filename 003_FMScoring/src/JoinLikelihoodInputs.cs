@@ -1,8 +1,7 @@
 namespace FMScoring;
 
 /// <summary>
-/// What the scoring engine hands to <c>join_likelihood()</c> for one candidate × target club pair
-/// (CP-002, formerly RECRUITMENT_BUILD.md §4.3).
+/// What the scoring engine hands to <c>join_likelihood()</c> for one candidate × target club pair.
 /// </summary>
 /// <remarks>
 /// Every field is already a fact the app holds: a league reputation, a player reputation, a contract
@@ -42,11 +41,11 @@ public sealed record JoinLikelihoodInputs
 	public int? MonthsSinceJoinedClub { get; init; }
 
 	/// <summary>
-	/// FE-003's own departure state.
+	/// The player's own departure state.
 	/// </summary>
 	public bool IsRetiring { get; init; }
 
-	/// <summary>FE-003's own free-agent state.</summary>
+	/// <summary>The player's own free-agent state.</summary>
 	public bool IsFreeAgent { get; init; }
 
 	/// <summary>
@@ -56,7 +55,7 @@ public sealed record JoinLikelihoodInputs
 
 	/// <summary>
 	/// The date of a signed scout report, carried so the consumer can show it against the
-	/// recommendation's own report window (PP08). CP-016 names the same optional value.
+	/// recommendation's own report window.
 	/// </summary>
 	public DateOnly? SaveInterestReportDate { get; init; }
 }
