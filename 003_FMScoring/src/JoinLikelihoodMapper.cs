@@ -39,7 +39,7 @@ public static class JoinLikelihoodMapper
         ArgumentNullException.ThrowIfNull(row);
 
         // When the suspect flag is set, the calculator ignores the current club's reputation.
-        var inputs = new JoinLikelihoodInputs
+        return new JoinLikelihoodInputs
         {
             OurClubReputation = ourClubReputation,
             CurrentClubReputation = currentClubReputation,
@@ -52,8 +52,6 @@ public static class JoinLikelihoodMapper
             ContractYearsRemaining = YearsBetween(on, Date(row, "ContractExpiryDate")),
             MonthsSinceJoinedClub = SignedMonthsSince(on, Date(row, "ContractJoinedDate")),
         };
-
-        return inputs;
     }
 
     /// <summary>
