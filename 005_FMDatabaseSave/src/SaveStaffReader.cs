@@ -263,7 +263,7 @@ public static class SaveStaffReader
         long page = p - layout.BioAdaptability, surnameFollows = page - System.Text.Encoding.UTF8.GetByteCount(human.Manager) - 4;
         // The two name ids are read 15 and 10 bytes before surnameFollows. The common name is set
         // to none.
-        var name = new NameBlock(surnameFollows - 15, surnameFollows, save.U32(surnameFollows - 15), save.U32(surnameFollows - 10), uint.MaxValue, human.Manager);
+        var name = new NameBlock(surnameFollows - FirstNameBeforeLength, surnameFollows, save.U32(surnameFollows - FirstNameBeforeLength), save.U32(surnameFollows - SurnameBeforeLength), NoCommonName, human.Manager);
         long store = row + 72;
         uint club = human.ClubId;
         // Both NoClub and 0 mean no club. The human then gets no job, which JobLabel shows as "No
