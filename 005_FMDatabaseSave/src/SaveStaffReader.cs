@@ -332,9 +332,9 @@ public static class SaveStaffReader
         return profiles;
     }
 
-    /// <summary>Finds the contract block of the record stamped <paramref name="row"/> between <paramref name="from"/> and <paramref name="to"/>.</summary>
+    /// <summary>Finds the contract block of the record stamped <paramref name="mark"/> between <paramref name="from"/> and <paramref name="to"/>.</summary>
     [MethodImpl(MethodImplOptions.AggressiveOptimization)]
-    private static Contract? FindContract(MappedFile save, long from, long to, uint row)
+    private static Contract? FindContract(MappedFile save, long from, long to, uint mark)
     {
         var anchor = ContractAnchor;
         for (long c = from; c < to; c++)
@@ -350,7 +350,7 @@ public static class SaveStaffReader
             // Only a block whose u32 at +24 is the stamp plus one belongs to this record, and the
             // first such block wins. Expiry sits right after the 25-byte anchor; the other fields
             // follow the 44-byte gap.
-            if (save.U32(d + 24) == row + 1) return new Contract(save[d + 40], save[d + 41], save.U32(d + 28), save.U32(d + 36), FmDate.Decode(save.U32(d), 1900, 2200), FmDate.Decode(save.U32(c + 25), 1900, 2200));
+            if (save.U32(d + 24) == mark + 1) return new Contract(save[d + 40], save[d + 41], save.U32(d + 28), save.U32(d + 36), FmDate.Decode(save.U32(d), 1900, 2200), FmDate.Decode(save.U32(c + 25), 1900, 2200));
         }
         return null;
     }
