@@ -120,9 +120,9 @@ public static class SaveStaffReader
     {
         // Both -7 and -70 give 130 to 160, and -15 gives 70 to 100.
         if (raw >= 0) return (raw, raw, false);
-        int a = Math.Abs(raw);
-        int b = a >= 10 ? a / 10 : a;
-        return (10 * b + 60, 10 * b + 90, true);
+        int magnitude = Math.Abs(raw);
+        int key = magnitude >= 10 ? magnitude / 10 : magnitude;
+        return (10 * key + 60, 10 * key + 90, true);
     }
 
     // The attribute offsets stored on the fine scale.
