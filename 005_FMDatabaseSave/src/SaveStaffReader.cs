@@ -278,7 +278,7 @@ public static class SaveStaffReader
     }
 
     /// <summary>The live profiles in a save, keyed by squad id.</summary>
-    public static IReadOnlyDictionary<uint, uint> RowsByStamp(MappedFile save, CancellationToken cancellationToken = default)
+    public static IReadOnlyDictionary<uint, uint> StampsById(MappedFile save, CancellationToken cancellationToken = default)
     {
         ArgumentNullException.ThrowIfNull(save);
         var result = new Dictionary<uint, uint>();
