@@ -67,8 +67,8 @@ public sealed class SteamLaunchOptionKeeper
                     if (steamWasRunning)
                         await Task.Delay(TimeSpan.FromSeconds(1), cancellationToken);
 
-                    if (EnsureSet() is { } game)
-                        Restored?.Invoke(game);
+                    if (EnsureSet() is { } message)
+                        Restored?.Invoke(message);
                 }
                 // This is recorded after the check, so the next pass can see the running-to-closed
                 // transition.
