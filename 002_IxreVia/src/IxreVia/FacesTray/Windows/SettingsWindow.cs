@@ -170,8 +170,8 @@ internal sealed class SettingsWindow : Window
             }
         };
 
-        var switchFolder = new Button { Content = "Use default" };
-        switchFolder.Click += async (_, _) => { await _actions.ApplyFmFolderAsync(null); Refresh(); };
+        var useDefaultFolder = new Button { Content = "Use default" };
+        useDefaultFolder.Click += async (_, _) => { await _actions.ApplyFmFolderAsync(null); Refresh(); };
 
         // ---- In-game faces loader ------------------------------------------
         //
@@ -281,7 +281,7 @@ internal sealed class SettingsWindow : Window
                     Row("Game", _game),
                     _gameNote,
                     Row("Install", _install, changeInstall, autoDetect),
-                    Row("Data folder", _folder, changeFolder, switchFolder),
+                    Row("Data folder", _folder, changeFolder, useDefaultFolder),
                     _career),
                 Brand.Card("In-game faces",
                     Dialogs.Muted("A small loader beside the game swaps in the faces this app draws for the ones "
