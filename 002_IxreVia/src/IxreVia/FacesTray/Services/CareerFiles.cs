@@ -361,8 +361,7 @@ public sealed class CareerFiles : IDisposable
             // Use the existing file, else a file named for IxreVia's version when that version is
             // installed, else the local path.
             string target = existing ?? (to is not null ? Path.Combine(Product.CareersFolder, $"{Safe(to.Version)}_{header.CareerId}.duckdb") : path);
-            string folder = Product.CareersFolder;
-            Directory.CreateDirectory(folder);
+            Directory.CreateDirectory(Product.CareersFolder);
             // Closed so the copy does not replace a file that is still open.
             if (string.Equals(database.DatabasePath, target, StringComparison.OrdinalIgnoreCase))
             {
