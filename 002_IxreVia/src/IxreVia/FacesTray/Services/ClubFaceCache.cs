@@ -54,12 +54,12 @@ public sealed class ClubFaceCache
 
                 _store.SetClubPriority(priority.Select(player => player.UniqueId.ToString()));
 
-                var watching = _database.Read(query => query.ReadLaterHolders());
+                var laterHolders = _database.Read(query => query.ReadLaterHolders());
 
                 // A null or empty holder list leaves other holders' copies in place.
-                if (watching is { Count: > 0 })
+                if (laterHolders is { Count: > 0 })
                 {
-                    _store.DropOtherHoldersGameCopies(watching.ToDictionary(
+                    _store.DropOtherHoldersGameCopies(laterHolders.ToDictionary(
                         pair => pair.Key.ToString(System.Globalization.CultureInfo.InvariantCulture),
                         pair => pair.Value));
                 }
