@@ -76,7 +76,7 @@ public static partial class SaveDecoder
                 if (bio?.Personality is { } values)
                 {
                     for (var i = 0; i < columns.Personality.Length; i++) columns.Personality[i].SetInt(row, values[i]);
-                    columns.PersonalitySource.SetText(row, SaveDivisionSource);
+                    columns.PersonalitySource.SetText(row, SaveProvenance);
                     personality++;
                 }
                 if (changesetNames.Value.TryGetValue(uid, out var changed))
@@ -96,7 +96,7 @@ public static partial class SaveDecoder
                 if (contract is not null)
                 {
                     columns.WageGbpPerWeek.SetInt(row, contract.WageGbpPerWeek);
-                    columns.WageSource.SetText(row, contract.WageGbpPerWeek is null ? null : SaveDivisionSource);
+                    columns.WageSource.SetText(row, contract.WageGbpPerWeek is null ? null : SaveProvenance);
                     columns.ContractStartDate.SetText(row, Iso(contract.ContractStart));
                     columns.ContractExpiryDate.SetText(row, Iso(contract.ContractExpiry));
                     columns.ContractExpiryYear.SetInt(row, contract.ContractExpiry?.Year);
@@ -134,7 +134,7 @@ public static partial class SaveDecoder
                 columns.ClubId.SetInt(row, clubId);
                 columns.Club.SetText(row, club.ShortName);
                 columns.ClubName.SetText(row, club.Name);
-                columns.ClubSource.SetText(row, SaveDivisionSource);
+                columns.ClubSource.SetText(row, SaveProvenance);
                 placed++;
             }
             if (bio is { NationCode: > 0 } && nationIndex.NationId(bio.NationCode) is { } nationId && columns.NationId.GetInt(row) != nationId

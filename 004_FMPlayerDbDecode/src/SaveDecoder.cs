@@ -20,7 +20,7 @@ public static partial class SaveDecoder
     private const double LoadedShareRequired = .5;
 
     /// <summary>What a value read from the game's own records says its provenance is.</summary>
-    private const string SaveDivisionSource = "save";
+    private const string SaveProvenance = "save";
 
     /// <summary>The meta key recording which reading a player's wage comes from.</summary>
     public const string WageReaderMetaKey = "SaveWageReader";
@@ -391,7 +391,7 @@ public static partial class SaveDecoder
             WageGbpPerWeek.SetInt(row, contract?.WageGbpPerWeek);
             // WageSource is written only alongside a wage, so a NULL wage never carries a
             // provenance.
-            WageSource.SetText(row, contract?.WageGbpPerWeek is null ? null : SaveDivisionSource);
+            WageSource.SetText(row, contract?.WageGbpPerWeek is null ? null : SaveProvenance);
             SaveTransferValueGbp.SetInt(row, record.TransferValueGbp);
             InternationalCallUps.SetInt(row, record.CallUpRegister);
             MovedToNationDate.SetText(row, Iso(bio?.MovedToNation));
@@ -405,7 +405,7 @@ public static partial class SaveDecoder
             SquadStatusName.SetText(row, TierName(contract?.Importance));
             WriteListing(row, contract?.Listing);
             ContractSource.SetText(row, contract is null ? null : "SaveTerms");
-            PersonalitySource.SetText(row, bio?.Personality is null ? null : SaveDivisionSource);
+            PersonalitySource.SetText(row, bio?.Personality is null ? null : SaveProvenance);
             for (var i = 0; i < Personality.Length; i++)
                 Personality[i].SetInt(row, bio?.Personality?[i] ?? 0);
             for (var i = 0; i < Positions.Length; i++)
@@ -1450,7 +1450,7 @@ public static partial class SaveDecoder
             {
                 reputations.SetInt(row, state.Reputation);
                 balances.SetInt(row, state.BalanceGbp);
-                sources.SetText(row, SaveDivisionSource);
+                sources.SetText(row, SaveProvenance);
             }
         return states;
     }
@@ -1494,7 +1494,7 @@ public static partial class SaveDecoder
             {
                 divisionIds.SetInt(row, division);
                 divisionSeasons.SetInt(row, stamp);
-                sources.SetText(row, SaveDivisionSource);
+                sources.SetText(row, SaveProvenance);
                 count++;
             }
         return (count, candidates);
