@@ -242,14 +242,15 @@ public static class StaffProjectionStore
 
     /// <summary>Staff whose input columns are unchanged since the prior run, and who have a stored
     /// projection to keep, under the same model and game.</summary>
-    public static HashSet<long> Unchanged(IEnumerable<StaffRow> people, Prior prior, string? game)
+    public static HashSet<long> Unchanged(IEnumerable<StaffRow> people, Prior prior, string? game, string? model)
     {
         ArgumentNullException.ThrowIfNull(people);
         ArgumentNullException.ThrowIfNull(prior);
         var kept = new HashSet<long>();
         // Two saves can hold identical inputs yet be different games, so model + inputs alone
         // would keep a projection that came from the other.
-        if (prior.Model.Length == 0 || !string.Equals(prior.Game, game ?? "", StringComparison.Ordinal)) return kept;
+        if (prior.Model.Length == 0 || !string.Equals(prior.Model, model ?? "", StringComparison.Ordinal)
+            || !string.Equals(prior.Game, game ?? "", StringComparison.Ordinal)) return kept;
         foreach (var row in people)
             if (prior.Projected.Contains(row.StaffId) && prior.Inputs.TryGetValue(row.StaffId, out var key) && key == InputKey(row))
                 kept.Add(row.StaffId);

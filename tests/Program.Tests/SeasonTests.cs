@@ -194,7 +194,8 @@ public sealed class SeasonTests : IDisposable
         dates[1] = "1975-07-01";
         using var next = DuckCareer.Open(Staff("next.duckdb"));
         var before = StaffProjectionStore.ReadPrior(next, prior);
-        var kept = StaffProjectionStore.Unchanged(StaffProjectionStore.ReadInputs(next), before, "26.1");
+        Assert.Empty(StaffProjectionStore.Unchanged(StaffProjectionStore.ReadInputs(next), before, "26.1", "m2"));
+        var kept = StaffProjectionStore.Unchanged(StaffProjectionStore.ReadInputs(next), before, "26.1", "m1");
         Assert.Equal([1L], kept);
         StaffProjectionStore.Write(next, [], "2025-06-01", "m1");
         Assert.Equal(1, StaffProjectionStore.KeepUnchanged(next, prior, kept));
